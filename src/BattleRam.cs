@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class BattleRam : UNAid
+{
+    public float addition;
+
+    // Use this for initialization
+    void Start()
+    {
+        // Added once at start; several instances stack.
+        LevelManager.plyrCntrl.damage += addition;
+    }
+
+}

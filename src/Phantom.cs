@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class Phantom : UNAid
+{
+    public float addition;
+
+    private void Start()
+    {
+        // Adds dodge chance only when the player has Evasion; it is added again on each Start.
+        if(LevelManager.player.GetComponent<Evasion>())
+            LevelManager.plyrCntrl.dodgeChance += addition;
+    }
+}
