@@ -444,7 +444,7 @@ public class CanvasScript : MonoBehaviour
     /// Blinks three times over three seconds; inTheEndState decides whether the object stays
     /// visible after.
     /// </summary>
-    public IEnumerator Warning(GameObject obj, bool inTheEndState)
+    public IEnumerator Warning(GameObject obj, bool inTheEndState = false)
     {
         // Flickering
         obj.SetActive(true);

@@ -1,4 +1,3 @@
-using EZCameraShake;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
