@@ -113,8 +113,8 @@ public class PlayerControl : MonoBehaviour
         shieldRegen += GameMaster.ShieldRegenerationUpgrade;
 
         // Shield capacity scales with current size; for example HP 2 with shieldQuality 0.5 gives
-        // a 1 HP shield.
-        shieldHP = maxShieldHP = LevelManager.playerHP * shieldQuality;
+        // a 1 HP shield. With no shield equipped there is none.
+        shieldHP = maxShieldHP = isShieldOn ? LevelManager.playerHP * shieldQuality : 0;
 
         body.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
     }
