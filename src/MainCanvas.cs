@@ -448,7 +448,7 @@ public class MainCanvas : MonoBehaviour
     /// </summary>
     public static IEnumerator Warning(string text)
     {
-        warningPanel.GetComponentInChildren<TextMeshProUGUI>().text = text;
+        warningPanel.GetComponentInChildren<TextMeshProUGUI>(true).text = text;
         warningPanel.SetActive(true);
         yield return new WaitForSeconds(0.75f);
         warningPanel.SetActive(false);
