@@ -19,7 +19,7 @@ public static partial class Scenes
         var follow = cam.AddComponent<CamMovement>();
         follow.arenaRadius = arenaRadius;
         follow.camSlipUpSpeed = 0.05f;
-        follow.camMinSize = 10;
+        follow.camMinSize = 6;
         follow.camMaxSize = 30;
         follow.camSlipNearSpeed = 0.1f;
         follow.camNearLengthFactor = 1;

@@ -58,6 +58,17 @@ public static partial class Scenes
         pad.bgImg = Img("PadBase", cs.touchpadPanel.transform, false);
         pad.vjImg = Img("PadKnob", cs.touchpadPanel.transform, false);
 
+        // The other two pads of the game, for a different feel; the level steers by the one above.
+        var dragPad = UI("OnDragTouchPad", t, false).AddComponent<OnDragTouchPad>();
+        dragPad.touchPanel = dragPad.gameObject.AddComponent<Image>();
+        dragPad.vjImg = Img("PadKnob", dragPad.transform, false);
+        dragPad.posStep = 150;
+        dragPad.distanceInput = 10;
+        var joystick = UI("VirtualJoystick", t, false);
+        joystick.AddComponent<Image>();
+        joystick.AddComponent<VirtualJoystick>();
+        Img("Knob", joystick.transform);
+
         cs.speedUpButton = UI("SpeedUpButton", t, false);
         cs.speedUpButton.AddComponent<Image>();
         var speedUp = cs.speedUpButton.AddComponent<SpeedUpButton>();

@@ -2,6 +2,7 @@
 // folder) through the host's scene builders, and fails on any script exception.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -40,6 +41,44 @@ public abstract class Game : IDisposable
     {
         Engine.LoadScene(index);
         return LevelManager.lvl;
+    }
+
+    // A level with no waves, spawns or opening wisps, that neither wins nor ends by itself.
+    protected static LevelManager Quiet(int index)
+    {
+        var lvl = Level(index);
+        lvl.minions.Clear();
+        lvl.timedMinions.Clear();
+        lvl.minionLevel = lvl.timedLevel = false;
+        lvl.maxBubbles = lvl.maxBonus = lvl.maxRedHunters = lvl.maxShooters = lvl.maxSpikeHunters = lvl.maxBombers = lvl.maxHydra = 0;
+        lvl.initialWisp = 0;
+        lvl.allBubbles.ForEach(b => UnityEngine.Object.Destroy(b.gameObject));
+        lvl.allBubbles.Clear();
+        Frames(1);
+        return lvl;
+    }
+
+    // Lets the level spawn one enemy as a wave does; once it has landed, puts it at a place,
+    // standing still.
+    protected static NpcAI Spawn(GameObject prefab, Vector3 place)
+    {
+        var lvl = LevelManager.lvl;
+        var before = UnityEngine.Object.FindObjectsOfType<NpcAI>();
+        var wave = new LevelManager.Minion { amount = 1 };
+        wave.bubble = prefab == lvl.bubblePrefab;
+        wave.redHunter = prefab == lvl.redHntrPrefab;
+        wave.shooter = prefab == lvl.shtrPrefab;
+        wave.bomber = prefab == lvl.bomberPrefab;
+        wave.spikedHunter = prefab == lvl.spkHntrPrefab;
+        lvl.timedMinions.Add(wave);
+        Frames(1);
+        lvl.timedMinions.Remove(wave);
+        var npc = UnityEngine.Object.FindObjectsOfType<NpcAI>().Except(before).Single();
+        Frames(120);
+        npc.transform.position = new Vector3(place.x, npc.transform.position.y, place.z);
+        npc.body.velocity = Vector3.zero;
+        npc.wander = npc.escape = npc.attack = false;
+        return npc;
     }
 
     protected static void Press(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
