@@ -75,9 +75,10 @@ public abstract class Game : IDisposable
         lvl.timedMinions.Remove(wave);
         var npc = UnityEngine.Object.FindObjectsOfType<NpcAI>().Except(before).Single();
         Frames(120);
+        npc.wander = npc.escape = npc.attack = false;
+        Frames(1);
         npc.transform.position = new Vector3(place.x, npc.transform.position.y, place.z);
         npc.body.velocity = Vector3.zero;
-        npc.wander = npc.escape = npc.attack = false;
         return npc;
     }
 

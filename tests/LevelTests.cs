@@ -212,4 +212,110 @@ public class LevelTests : Game
         Assert.True(LevelManager.plyrCntrl.body.velocity.x < 0);
         Assert.NotEqual(before.x, cam.position.x);
     }
+
+    // The player rolls at a given speed into an enemy standing 3 units to its right.
+    static NpcAI RamInto(GameObject prefab, float speed)
+    {
+        var npc = Spawn(prefab, new Vector3(3, 0, 0));
+        LevelManager.player.transform.position = new Vector3(0, 0.5f, 0);
+        LevelManager.plyrCntrl.body.velocity = new Vector3(speed, 0, 0);
+        Seconds(2.2f / speed);
+        return npc;
+    }
+
+    static HitCanvas LastHit() => Object.FindObjectsOfType<HitCanvas>().Last();
+
+    [Fact]
+    public void RammingABubbleShrinksItByTheHit()
+    {
+        Quiet(3);
+        var bubble = RamInto(LevelManager.lvl.bubblePrefab, 8);
+
+        Assert.Equal(0.6f, bubble.transform.localScale.x, 3);
+        Assert.Equal("400", LastHit().text.text);
+        Assert.Equal(Color.green.g, LastHit().text.color.g);
+        Assert.Equal(0, LevelManager.score);
+    }
+
+    [Fact]
+    public void RammingABubbleToDeathScoresAndGrowsThePlayer()
+    {
+        Quiet(3);
+        var bubble = Spawn(LevelManager.lvl.bubblePrefab, new Vector3(3, 0, 0));
+        bubble.transform.localScale = Vector3.one * 0.5f;
+        LevelManager.plyrCntrl.body.velocity = new Vector3(8, 0, 0);
+        Frames(15);
+
+        Assert.False(bubble.gameObject.activeSelf);
+        Assert.Equal(125, LevelManager.score);
+        Assert.Equal(1, LevelManager.coin);
+        Assert.Equal(1.02f, LevelManager.player.transform.localScale.x, 4);
+        Assert.Equal(0, LevelManager.bubbleCount);
+        Assert.Equal(1, LevelManager.bubbleKillCount);
+        Assert.Empty(Object.FindObjectsOfType<Wisp>());
+    }
+
+    [Fact]
+    public void CriticalAndLifestealHitsShowTheirColour()
+    {
+        Quiet(3);
+        LevelManager.plyrCntrl.criticalChance = 1;
+        var bubble = RamInto(LevelManager.lvl.bubblePrefab, 2);
+        Assert.Equal(0.8f, bubble.transform.localScale.x, 3);
+        Assert.Equal(Color.white, LastHit().text.color with { a = 1 });
+
+        LevelManager.plyrCntrl.criticalChance = 0;
+        LevelManager.plyrCntrl.lifestealChance = 1;
+        LevelManager.plyrCntrl.lifestealPercent = 0.5f;
+        bubble.gameObject.SetActive(false);
+        RamInto(LevelManager.lvl.bubblePrefab, 2);
+        Assert.Equal(1.05f, LevelManager.player.transform.localScale.x, 3);
+        Assert.Equal(Color.cyan, LastHit().text.color with { a = 1 });
+    }
+
+    // A hunter standing 3 units to the left of the player rolls into it at a given speed.
+    static NpcAI HunterHits(float speed)
+    {
+        var hunter = Spawn(LevelManager.lvl.redHntrPrefab, new Vector3(-3, 0, 0));
+        LevelManager.player.transform.position = new Vector3(0, 0.5f, 0);
+        hunter.body.velocity = new Vector3(speed, 0, 0);
+        hunter.maxSpeed = speed;
+        Seconds(2.2f / speed);
+        return hunter;
+    }
+
+    [Fact]
+    public void AHunterRammingThePlayerShrinksIt()
+    {
+        Quiet(3);
+        var hunter = HunterHits(6);
+        float damage = hunter.damage * 6;
+
+        Assert.Equal(1 - damage, LevelManager.player.transform.localScale.x, 4);
+        Assert.Contains(Object.FindObjectsOfType<HitCanvas>(), h => h.text.text == ((int)(damage * 1000)).ToString() && h.text.color.r == 1);
+    }
+
+    [Fact]
+    public void TheShieldDodgeAndInvulnerabilityStopAHuntersHit()
+    {
+        Menu();
+        GameMaster.Shield = true;
+        Quiet(3);
+        HunterHits(6);
+        Assert.Equal(1, LevelManager.player.transform.localScale.x);
+        Assert.True(PlayerControl.shieldHP < PlayerControl.maxShieldHP);
+
+        GameMaster.Shield = false;
+        Quiet(3);
+        LevelManager.plyrCntrl.dodgeChance = 1;
+        HunterHits(6);
+        Assert.Equal(1, LevelManager.player.transform.localScale.x);
+        Assert.Contains(Object.FindObjectsOfType<HitCanvas>(), h => h.text.text == "DODGE!");
+
+        Quiet(3);
+        PlayerControl.invulnerable = true;
+        HunterHits(6);
+        Assert.Equal(1, LevelManager.player.transform.localScale.x);
+        Assert.DoesNotContain(Object.FindObjectsOfType<HitCanvas>(), h => h.text.text == "DODGE!" || h.text.color.r == 1);
+    }
 }
