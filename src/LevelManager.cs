@@ -984,7 +984,6 @@ public class LevelManager : MonoBehaviour
         {
             // Score converts to coins at 1000 points per coin.
             coin += score * 0.001f;
-            GameMaster.coin += (int)coin;
             adjustMaster = true;
         }
 

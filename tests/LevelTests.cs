@@ -318,4 +318,251 @@ public class LevelTests : Game
         Assert.Equal(1, LevelManager.player.transform.localScale.x);
         Assert.DoesNotContain(Object.FindObjectsOfType<HitCanvas>(), h => h.text.text == "DODGE!" || h.text.color.r == 1);
     }
+
+    static NpcAI[] Alive<T>() where T : NpcAI => Object.FindObjectsOfType<T>().Cast<NpcAI>().ToArray();
+
+    [Fact]
+    public void TimedWavesComeEveryIntervalAndKillWavesOnce()
+    {
+        var lvl = Level(5);
+        lvl.maxRedHunters = lvl.maxShooters = lvl.maxSpikeHunters = lvl.maxBombers = lvl.maxHydra = 0;
+        Seconds(19.9f);
+        Assert.Equal(0, LevelManager.redHunterCount);
+        Seconds(0.2f);
+        Assert.Equal(2, LevelManager.redHunterCount);
+        Seconds(20);
+        Assert.Equal(4, LevelManager.redHunterCount);
+
+        lvl = Level(3);
+        Frames(2);
+        Assert.Equal(2, LevelManager.redHunterCount);
+        Assert.Equal(4, lvl.minions.Count);
+        foreach (var hunter in Alive<HunterAI>())
+        {
+            hunter.DestroyNpc(false, true);
+        }
+        Frames(2);
+        Assert.Equal(1, LevelManager.shooterCount);
+        Assert.Equal(3, lvl.minions.Count);
+        Frames(10);
+        Assert.Equal(1, LevelManager.shooterCount);
+    }
+
+    [Fact]
+    public void EachKindSpawnsOnItsTimerUpToItsCap()
+    {
+        var lvl = Level(5);
+        lvl.timedMinions.Clear();
+        lvl.maxShooters = lvl.maxSpikeHunters = lvl.maxBombers = lvl.maxHydra = lvl.maxBubbles = lvl.maxBonus = 0;
+        // The player stands still and takes no harm, so no hunter dies meanwhile.
+        LevelManager.plyrCntrl.maxPlayerSpeed = 0;
+        PlayerControl.invulnerable = true;
+        Seconds(5.9f);
+        Assert.Equal(0, LevelManager.redHunterCount);
+        Seconds(0.2f);
+        Assert.Equal(1, LevelManager.redHunterCount);
+        Seconds(12.5f);
+        Assert.Equal(3, LevelManager.redHunterCount);
+        Seconds(12);
+        Assert.Equal(3, LevelManager.redHunterCount);
+
+        // A dead enemy's object comes back for the next spawn.
+        var dead = Alive<HunterAI>()[0];
+        dead.DestroyNpc(false, true);
+        Seconds(6.1f);
+        Assert.True(dead.gameObject.activeSelf);
+        Assert.Equal(3, LevelManager.redHunterCount);
+        Assert.Equal(3, lvl.allRedHunters.Count);
+    }
+
+    [Fact]
+    public void TheLevelScalesWhatItSpawns()
+    {
+        var lvl = Quiet(3);
+        var prefab = lvl.shtrPrefab.GetComponent<ShooterAI>();
+        Assert.Equal(0.76724f, lvl.damageFactor, 4);
+        var shooter = (ShooterAI)Spawn(lvl.shtrPrefab, Vector3.zero);
+        Assert.Equal(prefab.damage * 0.76724f, shooter.damage, 5);
+
+        lvl.npcLevel = 2;
+        lvl.maxShooters = 2;
+        lvl.shooterSpawnTime = 0;
+        Frames(1);
+        var stronger = Alive<ShooterAI>().Single(s => s != shooter).GetComponent<ShooterAI>();
+        Assert.Equal(prefab.shootRate / 2, stronger.shootRate);
+        Assert.Equal(prefab.damage * 0.76724f * 2, stronger.damage, 5);
+        Assert.Equal(prefab.score * 2, stronger.score);
+        Assert.Equal(24, stronger.launcher.bulletSpeed);
+    }
+
+    [Fact]
+    public void ASurvivalLevelHardensEveryTenSeconds()
+    {
+        var lvl = Level(30);
+        Frames(1);
+        Assert.Equal(0, lvl.damageFactor);
+        Seconds(10.1f);
+        Assert.Equal(1.01f, lvl.npcLevel, 5);
+        Assert.Equal(1.01f, lvl.timedMinions[0].level, 5);
+        Assert.Equal(6 + (0.2f - 6) * 0.03f, lvl.redHntrSpawnTime, 4);
+        Seconds(10);
+        Assert.Equal(1.0199f, lvl.npcLevel, 4);
+    }
+
+    static GameObject EndPanel => LevelManager.canvas.gameEndPanel;
+
+    static void PressEnd(string button) => Press(EndPanel.transform.Find(button));
+
+    [Fact]
+    public void AMinionLevelIsWonWhenNoEnemyAndNoWaveIsLeft()
+    {
+        var lvl = Level(3);
+        Frames(2);
+        lvl.minions.Clear();
+        foreach (var hunter in Alive<HunterAI>())
+        {
+            hunter.DestroyNpc(false, true);
+        }
+        Frames(2);
+
+        Assert.True(LevelManager.win);
+        Assert.True(EndPanel.activeSelf);
+        Assert.Equal("YOU WIN", LevelManager.canvas.gameText.text);
+        Assert.Equal(Color.green, LevelManager.canvas.gameText.color);
+        Assert.True(EndPanel.GetComponent<GameEndPanel>().giftMark.activeSelf);
+        float coins = 30 + LevelManager.score * 0.001f;
+        Assert.Equal(coins, LevelManager.coin, 4);
+        Assert.Equal("30", EndPanel.GetComponent<GameEndPanel>().coinText.text);
+        Assert.True(GameMaster.levelLockStates[4]);
+        Assert.Equal(4, GameMaster.nextSceneIndex);
+        Frames(5);
+        Assert.Equal(coins, LevelManager.coin, 4);
+
+        PressEnd("MainMenu");
+        Frames(2);
+        Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(30, GameMaster.coin);
+        Assert.Equal(4, GameMaster.selectedSceneIndex);
+    }
+
+    [Fact]
+    public void AWonLevelPaysNoGiftTheSecondTime()
+    {
+        Menu();
+        GameMaster.levelLockStates[6] = true;
+        var lvl = Level(5);
+        lvl.levelTimer = 1;
+        Seconds(1.1f);
+        Assert.True(LevelManager.win);
+        Assert.Equal(0, Time.timeScale);
+        Assert.Equal(0, LevelManager.coin);
+        Assert.False(EndPanel.GetComponent<GameEndPanel>().giftMark.activeSelf);
+    }
+
+    [Fact]
+    public void TheGameIsOverWhenTheBallIsUsedUpOrFallsOffTheArena()
+    {
+        Quiet(3);
+        LevelManager.coin = 10;
+        LevelManager.plyrCntrl.DislargePlayer(0.9f, Vector3.right);
+        Frames(2);
+        Assert.True(LevelManager.gameOver);
+        Assert.False(LevelManager.player.activeSelf);
+        Assert.True(EndPanel.activeSelf);
+        Assert.Equal("GAME OVER", LevelManager.canvas.gameText.text);
+        Assert.Equal(Color.red, LevelManager.canvas.gameText.color);
+        Frames(5);
+        PressEnd("MainMenu");
+        Frames(2);
+        Assert.Equal(10, GameMaster.coin);
+
+        Quiet(3);
+        LevelManager.player.transform.position = new Vector3(0, 0.5f, -18);
+        LevelManager.plyrCntrl.body.velocity = new Vector3(0, 0, -10);
+        Seconds(1);
+        Assert.True(LevelManager.gameOver);
+    }
+
+    [Fact]
+    public void TheEndPanelGoesOnRestartsOrLeavesWithAnAdAtMostEveryHundredFiftySeconds()
+    {
+        var lvl = Level(3);
+        lvl.levelTimer = 0;
+        lvl.timedLevel = true;
+        Frames(2);
+        PressEnd("Continue");
+        Frames(2);
+        Assert.Equal(4, SceneManager.GetActiveScene().buildIndex);
+        var shown = GameMaster.afterLevelAdsTime;
+        Assert.True((System.DateTime.UtcNow - shown).TotalSeconds < 5);
+
+        LevelManager.lvl.levelTimer = 0;
+        LevelManager.lvl.timedLevel = true;
+        Frames(2);
+        PressEnd("Restart");
+        Frames(2);
+        Assert.Equal(4, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(shown, GameMaster.afterLevelAdsTime);
+        Assert.False(GameMaster.isInterstitialAdShowing);
+        Assert.Equal(1, Time.timeScale);
+    }
+
+    [Fact]
+    public void EscapePausesAndResumesAndQuitEndsTheLevel()
+    {
+        Quiet(3);
+        var canvas = LevelManager.canvas;
+        Input.SetKey(KeyCode.Escape, true);
+        Frames(1);
+        Assert.True(canvas.pausePanel.activeSelf && LevelManager.isPaused);
+        Assert.Equal(0, Time.timeScale);
+        Assert.False(canvas.touchpadPanel.activeSelf);
+        Input.SetKey(KeyCode.Escape, false);
+        Frames(1);
+        Input.SetKey(KeyCode.Escape, true);
+        Frames(1);
+        Assert.False(canvas.pausePanel.activeSelf || LevelManager.isPaused);
+        Assert.True(canvas.touchpadPanel.activeSelf);
+
+        Press(canvas.pauseButton);
+        Press(canvas.pauseMenu.transform.Find("Options"));
+        Assert.True(canvas.optionsMenu.activeSelf && !canvas.pauseMenu.activeSelf);
+        canvas.musicToggle.isOn = false;
+        SoundManager.instance.masterAudioMixer.GetFloat("musicVol", out float music);
+        Assert.Equal(-80, music);
+        canvas.soundSlider.value = -20;
+        SoundManager.instance.masterAudioMixer.GetFloat("soundVol", out float sound);
+        Assert.Equal(-20, sound);
+        Press(canvas.optionsMenu.transform.Find("Back"));
+        Assert.True(canvas.pauseMenu.activeSelf && !canvas.optionsMenu.activeSelf);
+
+        Press(canvas.pauseMenu.transform.Find("Quit"));
+        Assert.True(LevelManager.gameOver);
+        Assert.False(canvas.pausePanel.activeSelf);
+        Assert.True(EndPanel.activeSelf);
+    }
+
+    [Fact]
+    public void ASecondKillInAChainShowsTheComboAndTheScorePulses()
+    {
+        Quiet(3);
+        var canvas = LevelManager.canvas;
+        var first = Spawn(LevelManager.lvl.bubblePrefab, new Vector3(5, 0, 5));
+        var second = Spawn(LevelManager.lvl.bubblePrefab, new Vector3(-5, 0, 5));
+        first.DestroyNpc(false, true);
+        Frames(1);
+        Assert.True(canvas.scoreText.fontSize > 30);
+        Assert.False(canvas.comboPanel.activeSelf);
+        second.DestroyNpc(false, true);
+        Frames(1);
+
+        Assert.True(canvas.comboPanel.activeSelf);
+        Assert.Equal("2x  COMBO", canvas.comboFactorText.text);
+        Assert.Equal("+100", canvas.comboScoreText.text);
+        Assert.Equal(100 + 25 + 200 + 25, LevelManager.score);
+        Seconds(4);
+        Assert.False(canvas.comboPanel.activeSelf);
+        Assert.Equal(0, LevelManager.comboFactor);
+        Assert.Equal(30, canvas.scoreText.fontSize, 1);
+    }
 }
