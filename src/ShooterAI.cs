@@ -45,6 +45,7 @@ public class ShooterAI : NpcAI
         #endregion
 
         directionToPlayer = player.transform.position - transform.position;
+        distanceToPlayer = directionToPlayer.magnitude;
         forceAxis = Vector3.zero;
 
         if (!LevelManager.gameOver && !LevelManager.win)

@@ -30,6 +30,19 @@ public abstract class Game : IDisposable
 
     protected static void Seconds(float seconds) => Engine.Step((int)Math.Round(seconds / Engine.FrameTime));
 
+    // Steps frames until the condition holds or the seconds run out; tells whether it held.
+    protected static bool Until(Func<bool> condition, float seconds)
+    {
+        for (float end = Time.unscaledTime + seconds; Time.unscaledTime < end; Frames(1))
+        {
+            if (condition())
+            {
+                return true;
+            }
+        }
+        return condition();
+    }
+
     protected static MainCanvas Menu()
     {
         Engine.LoadScene(0);
