@@ -48,7 +48,7 @@ public static partial class Scenes
         lvl.spkHntrPrefab = Enemy<HunterAI>("SpikedHunter", 12, 1, Color.white, icon.transform, 6, 0.03f, 0.01f, 3, 300);
         lvl.shtrPrefab = Enemy<ShooterAI>("Shooter", 14, 1, Color.green, icon.transform, 3, 0.03f, 0.05f, 3, 300);
         lvl.bomberPrefab = Enemy<BomberBall>("Bomber", 14, 1.2f, Color.cyan, icon.transform, 3, 0.04f, 0.2f, 4, 400);
-        lvl.hydraPrefab = Enemy<HunterAI>("Hydra", 12, 1.4f, Color.green, icon.transform, 5, 0.04f, 0.01f, 4, 400);
+        lvl.hydraPrefab = Enemy<HunterAI>("Hydra", 12, 1.5f, Color.green, icon.transform, 5, 0.04f, 0.01f, 4, 400);
         SetupEnemies(lvl);
         lvl.bonuss = Bonuses(icon.transform);
         lvl.aidCrate = Bonus<UNAidBonusBehScript>("AidCrate", icon.transform).gameObject;

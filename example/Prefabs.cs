@@ -269,7 +269,7 @@ public static partial class Scenes
         wispTime.getPassisve = true;
         pooler.wisp = wisp;
 
-        var bomb = Npc<BomberBomb>("Bomb", 17, 0.5f, Color.red);
+        var bomb = Npc<BomberBomb>("Bomb", 17, 0.5f, new Color(0.2f, 0.2f, 0.2f));
         bomb.bomb = bomb.attack = true;
         bomb.power = 8;
         bomb.mass = 0.01f;

@@ -147,4 +147,181 @@ public class EnemyTests : Game
         Assert.True(Object.FindObjectOfType<HunterAI>().wander);
         Assert.False(Object.FindObjectOfType<BubbleAI>().escape);
     }
+
+    static BomberBall Bomber(Vector3 place)
+    {
+        var bomber = (BomberBall)Spawn(LevelManager.lvl.bomberPrefab, place);
+        bomber.wander = bomber.attack = true;
+        return bomber;
+    }
+
+    static BomberBomb ActiveBomb() => Object.FindObjectsOfType<BomberBomb>().FirstOrDefault();
+
+    // Waits for the bomb to ignite by the player, then holds it still at a distance.
+    static BomberBomb IgniteAt(float distance)
+    {
+        Assert.True(Until(() => ActiveBomb() is BomberBomb b && b.distanceToPlayer > 0 && b.distanceToPlayer <= 3, 10));
+        var bomb = ActiveBomb();
+        bomb.attack = false;
+        bomb.power = 0;
+        bomb.body.velocity = Vector3.zero;
+        bomb.transform.position = LevelManager.player.transform.position + new Vector3(distance, 0, 0);
+        return bomb;
+    }
+
+    [Fact]
+    public void ABomberDropsABombThatChasesIgnitesFlashingFasterAndExplodes()
+    {
+        Quiet(3);
+        var bomber = Bomber(new Vector3(8, 0, 0));
+        Assert.True(Until(() => ActiveBomb() != null, 6));
+        Assert.Equal(Vector3.zero, bomber.body.velocity);
+        Assert.Equal(bomber.damage, ActiveBomb().dmg);
+        Frames(5);
+        Assert.True(Vector3.Dot(ActiveBomb().body.velocity, -ActiveBomb().transform.position) > 0);
+
+        var bomb = IgniteAt(2);
+        int[] flashes = new int[2];
+        bool red = false;
+        for (int frame = 0; frame < 145; frame++)
+        {
+            Frames(1);
+            bool now = bomb.rndrr.material.color.Equals(Color.red);
+            flashes[frame / 73] += now && !red ? 1 : 0;
+            red = now;
+        }
+        Assert.True(flashes[1] > flashes[0]);
+        Assert.True(Until(() => LevelManager.player.transform.localScale.x < 1, 0.5f));
+        Assert.Equal(1 - bomber.damage, LevelManager.player.transform.localScale.x, 4);
+        Assert.False(bomb.rndrr.enabled || bomb.mainCol.enabled);
+
+        Assert.True(Until(() => !bomb.gameObject.activeSelf, 2));
+        Assert.Contains(bomb.gameObject, ObjectPooler.bombQueue.q);
+    }
+
+    [Fact]
+    public void ABomberDropsNothingWhileItsRayIsBlockedAndNoMoreThanEveryBombRate()
+    {
+        var lvl = Quiet(3);
+        var wall = Spawn(lvl.bubblePrefab, new Vector3(4, 0, 0));
+        var bomber = Bomber(new Vector3(8, 0, 0));
+        for (int frame = 0; frame < 300; frame++)
+        {
+            wall.transform.position = bomber.transform.position * 0.5f + new Vector3(0, 0.5f, 0);
+            Frames(1);
+        }
+        Assert.Null(ActiveBomb());
+
+        wall.gameObject.SetActive(false);
+        Assert.True(Until(() => ActiveBomb() != null, 4));
+        var first = ActiveBomb();
+        first.gameObject.SetActive(false);
+        Seconds(3.5f);
+        Assert.Null(ActiveBomb());
+    }
+
+    [Theory]
+    [InlineData(4, 0.5f)]
+    [InlineData(6, 0)]
+    public void ABombHurtsLessFartherOut(float distance, float share)
+    {
+        Quiet(3);
+        var bomber = Bomber(new Vector3(8, 0, 0));
+        IgniteAt(distance);
+        bomber.gameObject.SetActive(false);
+        Seconds(3.2f);
+
+        Assert.Equal(1 - bomber.damage * share, LevelManager.player.transform.localScale.x, 2);
+    }
+
+    [Fact]
+    public void AHydraSplitsIntoSmallerFasterPairsUntilItIsTooSmall()
+    {
+        var lvl = Quiet(13);
+        var hydra = Spawn(lvl.hydraPrefab, new Vector3(5, 0, 5));
+        float speed = hydra.maxSpeed, resistance = hydra.resistance;
+        Assert.Equal(1, LevelManager.hydraCount);
+
+        hydra.DestroyNpc(false, true);
+        var pair = Object.FindObjectsOfType<HydraBall>();
+        Assert.Equal(2, pair.Length);
+        Assert.Equal(2, LevelManager.hydraCount);
+        Assert.All(pair, h => Assert.Equal(1.1f, h.transform.localScale.x, 4));
+        Assert.All(pair, h => Assert.Equal(speed + 1, h.npc.maxSpeed));
+        Assert.All(pair, h => Assert.Equal(resistance - 0.2f, h.npc.resistance, 4));
+        Assert.Equal(2 * hydra.score + 25, LevelManager.score);
+
+        // Each kill of the newest clone splits it again, until one of scale 0.3 dies.
+        foreach (var (scale, count) in new[] { (0.7f, 3), (0.3f, 4) })
+        {
+            Object.FindObjectsOfType<HydraBall>().Last().npc.DestroyNpc(false, true);
+            Assert.Equal(count, LevelManager.hydraCount);
+            Assert.Equal(scale, Object.FindObjectsOfType<HydraBall>().Last().transform.localScale.x, 4);
+        }
+        var last = Object.FindObjectsOfType<HydraBall>().Last();
+        last.npc.DestroyNpc(false, true);
+        Assert.Equal(3, LevelManager.hydraCount);
+        Assert.False(last.gameObject.activeSelf);
+        Assert.Equal(3, Object.FindObjectsOfType<HydraBall>().Length);
+    }
+
+    [Fact]
+    public void SceneBubblesCloneThemselvesWhileTheCountIsWithinTheCap()
+    {
+        var lvl = Level(3);
+        lvl.minions.Clear();
+        lvl.minionLevel = false;
+        lvl.maxBubbles = 3;
+        lvl.bubbleSpawnTime = 1000;
+        lvl.maxBonus = 0;
+        Seconds(4.9f);
+        Assert.Equal(2, Object.FindObjectsOfType<CloneBubble>().Length);
+        Seconds(5.2f);
+        Assert.Equal(4, Object.FindObjectsOfType<CloneBubble>().Length);
+        Assert.Equal(4, LevelManager.bubbleCount);
+        Seconds(20);
+        Assert.Equal(4, LevelManager.bubbleCount);
+    }
+
+    [Fact]
+    public void AnEnemyFallsInLandsAndActs()
+    {
+        var lvl = Quiet(3);
+        lvl.timedMinions.Add(new LevelManager.Minion { redHunter = true, amount = 1 });
+        Frames(1);
+        lvl.timedMinions.Clear();
+        var hunter = Object.FindObjectOfType<HunterAI>();
+        var fall = hunter.GetComponentInChildren<FallDownEffect>();
+        Assert.True(hunter.falling && hunter.body.useGravity);
+        Assert.True(hunter.transform.position.y > 17);
+        Assert.Equal(Vector3.zero, hunter.forceAxis);
+        Assert.False(fall.particleSys.isPlaying);
+        Seconds(1);
+        Assert.True(fall.particleSys.isPlaying);
+
+        Assert.True(Until(() => !hunter.falling, 2));
+        Frames(1);
+        Assert.Equal(0.5f, hunter.transform.position.y);
+        Assert.False(hunter.body.useGravity || fall.gameObject.activeSelf);
+        Assert.NotEqual(Vector3.zero, hunter.forceAxis);
+    }
+
+    [Fact]
+    public void PooledEffectsHideInTimeAndAreHandedOutAgain()
+    {
+        Quiet(3);
+        var hit = ObjectPooler.AskQueue(ObjectPooler.glowQueue, Vector3.zero);
+        LevelManager.PauseGame();
+        Seconds(2);
+        Assert.True(hit.activeSelf);
+        LevelManager.ResumeGame();
+        Seconds(1.1f);
+        Assert.False(hit.activeSelf);
+        Assert.Same(hit, ObjectPooler.AskQueue(ObjectPooler.glowQueue, Vector3.one));
+        Assert.True(hit.activeSelf);
+
+        var wisps = Enumerable.Range(0, 21).Select(i => ObjectPooler.AskLimitedQueue(ObjectPooler.wispQueue, Vector3.zero)).ToArray();
+        Assert.Equal(20, wisps.Distinct().Count());
+        Assert.Same(wisps[0], wisps[20]);
+    }
 }
