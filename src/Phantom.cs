@@ -7,7 +7,7 @@ public class Phantom : UNAid
     private void Start()
     {
         // Adds dodge chance only when the player has Evasion; it is added again on each Start.
-        if(LevelManager.player.GetComponent<Evasion>())
+        if(LevelManager.player.GetComponentInChildren<Evasion>())
             LevelManager.plyrCntrl.dodgeChance += addition;
     }
 }

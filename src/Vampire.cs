@@ -10,7 +10,7 @@ public class Vampire : UNAid
     {
         // Values reach the player controller only when the player has a Lifesteal component, and
         // they are read once.
-        if (LevelManager.player.GetComponent<Lifesteal>())
+        if (LevelManager.player.GetComponentInChildren<Lifesteal>())
         {
             LevelManager.plyrCntrl.lifestealChance = lifestealChance;
             LevelManager.plyrCntrl.lifestealPercent = lifestealAmount;
