@@ -54,6 +54,9 @@ public static partial class Scenes
         lvl.aidCrate = Bonus<UNAidBonusBehScript>("AidCrate", icon.transform).gameObject;
         lvl.aidCrate.GetComponent<NpcAI>()._aid = true;
         lvl.aidCrate.GetComponent<NpcAI>().bonus = false;
+        var blink = lvl.aidCrate.GetComponent<NpcAI>().npcMesh.AddComponent<BlinkEffect>();
+        blink.blinkScaleFactor = 1.3f;
+        blink.blinkSpeed = 0.1f;
 
         lvl.initialWisp = 5;
         lvl.maxBubbles = 4;
@@ -235,6 +238,7 @@ public static partial class Scenes
     {
         var floor = Mesh("Floor", null, Color.white);
         floor.transform.localScale = new Vector3(42, 0.1f, 42);
+        floor.gameObject.AddComponent<PlatformMovement>();
         Wall(new Vector3(0, 1, 21), new Vector3(44, 2, 1));
         Wall(new Vector3(21, 1, 0), new Vector3(1, 2, 44));
         Wall(new Vector3(-21, 1, 0), new Vector3(1, 2, 44));

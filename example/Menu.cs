@@ -254,6 +254,7 @@ public static partial class Scenes
             var ball = Obj("Ball" + i, move.transform);
             move.balls[i].ballTransform = ball.transform;
             move.balls[i].ballMesh = Mesh("Mesh", ball.transform, Color.yellow).transform;
+            move.balls[i].ballMesh.gameObject.AddComponent<SetSortingOrder>().sortingOrder = i + 1;
             move.cloudObjs[i].cloudTransform = Obj("Cloud" + i, move.transform).transform;
         }
         move.scaleCloudMin = 1;

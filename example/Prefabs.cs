@@ -262,7 +262,7 @@ public static partial class Scenes
         var wisp = Prefab("Wisp", 15);
         wisp.transform.localScale = Vector3.one * 0.5f;
         Sphere(wisp, 0.5f, true);
-        Mesh("WispMesh", wisp.transform, Color.yellow, 15);
+        Mesh("WispMesh", wisp.transform, Color.yellow, 15).gameObject.AddComponent<Rotate>().rotation = new Vector3(0, 90, 0);
         wisp.AddComponent<Wisp>().coinGain = 1;
         var wispTime = wisp.AddComponent<GetOutInTime>();
         wispTime.countTime = 30;

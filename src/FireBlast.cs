@@ -20,8 +20,6 @@ public class FireBlast : MonoBehaviour
     void Start()
     {
         damage += GameMaster.FireDamageUpgrade;
-        // The upgrade is added before the lava factor, so the factor scales it too.
-        damage *= Lava.lavaDamageChangeFactor;
         chargeAtAmount -= GameMaster.FireBlastChargeAmountUpgrade;
         LevelManager.plyrCntrl.blastAmount = chargeAtAmount;
     }
@@ -64,7 +62,8 @@ public class FireBlast : MonoBehaviour
             // Pushes away from the blast centre with a fixed 1 s duration, so a farther enemy gets
             // a larger unnormalised push.
             target.StartCoroutine(LevelManager.AddImpactForce(target.body, target.transform.position - transform.position, explosionForce, 1));
-            target.Dislarge(damage, true, true);
+            // Read at the blast, since Lava is picked up during the level.
+            target.Dislarge(damage * Lava.lavaDamageChangeFactor, true, true);
         }
     }
     IEnumerator BlastTriggerWait()
