@@ -34,9 +34,9 @@ public class SewerCaps : MonoBehaviour
         if (npc)
             npc.power = 0;
 
-        // A ten percent lerp toward zero rarely reaches zero exactly, so this loop can run for a
-        // long time.
-        while (other.transform.localScale.x > 0) //shrink
+        // A ten percent lerp toward zero never quite reaches it, so the shrink ends at a
+        // thousandth.
+        while (other.transform.localScale.x > 0.001f) //shrink
         {
             Vector3 shrinkVector = Vector3.Lerp(other.transform.localScale, Vector3.zero, 0.1f);
             other.transform.localScale = shrinkVector;
