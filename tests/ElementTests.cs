@@ -133,10 +133,17 @@ public class ElementTests : Game
         var lvl = With("Fire");
         var near = Spawn(lvl.redHntrPrefab, new Vector3(4, 0, 0));
         var far = Spawn(lvl.redHntrPrefab, new Vector3(-9, 0, 0));
+        var small = Spawn(lvl.bubblePrefab, new Vector3(0, 0, -4));
+        small.transform.localScale = Vector3.one * 0.5f;
         Object.Instantiate(GameMaster.instance.perks.Single(p => p.name == "Lava"), LevelManager.player.transform);
         LevelManager.plyrCntrl.blastCharge = 5;
         Blast();
         Frames(3);
+
+        // A kill by an element leaves a wisp instead of the 25 points.
+        Assert.False(small.gameObject.activeSelf);
+        Assert.Single(Object.FindObjectsOfType<Wisp>());
+        Assert.Equal(small.score, LevelManager.score);
 
         Assert.Equal(1 - 0.2f * 1.5f * 0.9f, near.transform.localScale.x, 4);
         Assert.True(near.body.velocity.x > 0);
