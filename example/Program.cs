@@ -18,11 +18,10 @@ public static class Program
         Engine.LoadScene(0);
         Engine.Step(5);
 
+        // A locked level leaves the menu on the newest unlocked one.
         var menu = UnityEngine.Object.FindObjectOfType<MainCanvas>();
-        if (level >= 1 && level <= Scenes.LevelCount && GameMaster.levelLockStates[level])
-        {
-            Press(menu.levels[level - 1]);
-        }
+        bool unlocked = level >= 1 && level <= Scenes.LevelCount && GameMaster.levelLockStates[level];
+        Press(menu.levels[(unlocked ? level : GameMaster.selectedSceneIndex) - 1]);
         // A level above 2 with no element loaded shows the weapon warning at the first press.
         for (int i = 0; i < 2 && SceneManager() == 0; i++)
         {
