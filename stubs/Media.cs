@@ -19,7 +19,6 @@ namespace UnityEngine
         public MainModule main => new MainModule { system = this };
         public EmissionModule emission => new EmissionModule { system = this };
         public bool isPlaying => playing;
-        public int particleCount => particles.Count;
 
         public void Play()
         {
