@@ -137,13 +137,11 @@ public class AidTests : Game
     public void BonusBoyLengthensEveryBonus()
     {
         Quiet(3);
-        Object.Instantiate(GameMaster.instance.perks.Single(p => p.name == "BonusBoy"), LevelManager.player.transform);
+        Give("BonusBoy");
         Frames(1);
         Pickup(Bonus("InvulnerabilityBonus"));
         Assert.Equal(15, CanvasScript.barDurations[0]);
     }
-
-    static GameObject Give(string aid) => Object.Instantiate(GameMaster.instance.perks.Single(p => p.name == aid), LevelManager.player.transform);
 
     [Fact]
     public void CoinsCallTheCargoPlaneThatDropsACrate()
@@ -368,8 +366,7 @@ public class AidTests : Game
         var lvl = Quiet(3);
         var bubble = Spawn(lvl.bubblePrefab, new Vector3(0, 0, 5));
         LevelManager.plyrCntrl.maxPlayerSpeed = 0;
-        LevelManager.touchPad.OnPointerDown(new UnityEngine.EventSystems.PointerEventData { position = new Vector2(500, 500) });
-        LevelManager.touchPad.OnDrag(new UnityEngine.EventSystems.PointerEventData { position = new Vector2(500, 600) });
+        Drag(new Vector2(0, 1));
         Frames(2);
         Assert.Same(bubble.gameObject, LevelManager.plyrCntrl.fixedBubble);
         Assert.Equal(Vector3.forward, LevelManager.plyrCntrl.forceAxis.normalized);

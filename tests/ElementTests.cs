@@ -135,7 +135,7 @@ public class ElementTests : Game
         var far = Spawn(lvl.redHntrPrefab, new Vector3(-9, 0, 0));
         var small = Spawn(lvl.bubblePrefab, new Vector3(0, 0, -4));
         small.transform.localScale = Vector3.one * 0.5f;
-        Object.Instantiate(GameMaster.instance.perks.Single(p => p.name == "Lava"), LevelManager.player.transform);
+        Give("Lava");
         LevelManager.plyrCntrl.blastCharge = 5;
         Blast();
         Frames(3);
@@ -155,7 +155,7 @@ public class ElementTests : Game
     public void SpreadingFireSwapsTheBurningEffect()
     {
         var lvl = With("Fire");
-        Object.Instantiate(GameMaster.instance.perks.Single(p => p.name == "SpreadingFire"), LevelManager.player.transform);
+        Give("SpreadingFire");
         Frames(1);
         var hunter = OnTheTrail(lvl);
         Assert.Equal(0.03f, hunter.GetComponentInChildren<Burning>().damage);

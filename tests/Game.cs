@@ -95,6 +95,17 @@ public abstract class Game : IDisposable
         return npc;
     }
 
+    // The aid as GiveAids puts it on the player.
+    protected static GameObject Give(string aid) => UnityEngine.Object.Instantiate(GameMaster.instance.perks.Single(p => p.name == aid), LevelManager.player.transform);
+
+    // A finger pressed on the touch pad and dragged 100 units along the direction.
+    protected static void Drag(Vector2 direction)
+    {
+        var center = new Vector2(500, 500);
+        LevelManager.touchPad.OnPointerDown(new UnityEngine.EventSystems.PointerEventData { position = center });
+        LevelManager.touchPad.OnDrag(new UnityEngine.EventSystems.PointerEventData { position = center + direction * 100 });
+    }
+
     protected static void Press(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
 
     protected static void Press(Component button) => Press(button.gameObject);

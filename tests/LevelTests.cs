@@ -7,13 +7,6 @@ using Xunit;
 
 public class LevelTests : Game
 {
-    static void Drag(Vector2 direction)
-    {
-        var center = new Vector2(500, 500);
-        LevelManager.touchPad.OnPointerDown(new PointerEventData { position = center });
-        LevelManager.touchPad.OnDrag(new PointerEventData { position = center + direction * 100 });
-    }
-
     [Fact]
     public void ALevelSetsUpThePlayerTheNameAndTheMission()
     {
