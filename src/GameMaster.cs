@@ -111,6 +111,15 @@ public class GameMaster : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        // Only the kept instance saves, so a duplicate destroyed in Awake writes nothing.
+        if (instance == this)
+        {
+            Save();
+        }
+    }
+
     public static void Save()
     {
         PlayerData data = new PlayerData();

@@ -43,7 +43,7 @@ public class UNAidPanel : MonoBehaviour
         // Chosen aids are created as children of the player.
         if (LevelManager.tokenAid.aid) { Instantiate(LevelManager.tokenAid.aid, LevelManager.player.transform); }
         if (LevelManager.tokenAid.rewardAid) { Instantiate(LevelManager.tokenAid.rewardAid, LevelManager.player.transform); }
-        if (LevelManager.tokenAid) { StartCoroutine(canvas.Warning(canvas.missionPanel, false)); }
+        if (LevelManager.tokenAid.aid) { canvas.StartAidWarningCoroutine(); }
         // The list is emptied before the panel closes, so the next opening starts with no picks.
         canvas.EmptyAidList();
         canvas.CloseAidPanel();

@@ -92,9 +92,7 @@ public class WatchAdForDoubleCoin : MonoBehaviour
     void OnAdRewarded(object sender, GoogleMobileAds.Api.Reward args)
     {
         Debug.Log("ON AD REWARDED");
-        // The shown figure is the level coins plus one, truncated, e.g. 4.5 shows "+5". The credit
-        // below truncates without the plus one, so it adds 4.
-        plusCoinText.text = ("+" + (int)(LevelManager.coin + 1f));
+        plusCoinText.text = ("+" + (int)LevelManager.coin);
         GameMaster.coin += (int)LevelManager.coin;
         rewarded = true;
 

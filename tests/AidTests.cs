@@ -197,6 +197,8 @@ public class AidTests : Game
         Assert.NotNull(LevelManager.player.GetComponentInChildren<Evasion>());
         Assert.Equal("EVASION", canvas.missionText.text);
         Assert.False(canvas.unAidPanel.activeSelf || LevelManager.isPaused);
+        Frames(1);
+        Assert.True(canvas.missionPanel.activeSelf);
         Assert.Equal(1, Time.timeScale);
         Assert.Equal(new[] { "BattleRam" }, lvl.perks1.Select(p => p.name));
         Assert.Equal(new[] { "Phantom" }, lvl.perks3.Select(p => p.name));
@@ -248,7 +250,7 @@ public class AidTests : Game
         Frames(1);
         Assert.True(watch.watchButton.interactable);
         Press(watch);
-        Assert.Equal("+8", watch.plusCoinText.text);
+        Assert.Equal("+7", watch.plusCoinText.text);
         Assert.Equal(7, GameMaster.coin);
         Frames(3);
         Assert.True(watch.doubleMark.gameObject.activeSelf);

@@ -179,13 +179,19 @@ public class MenuTests : Game
     }
 
     [Fact]
-    public void QuitEndsTheRun()
+    public void QuitEndsTheRunAndKeepsWhatWasBought()
     {
-        var menu = Menu();
+        var menu = Store(250, 3);
+        Press(Item(menu, "Electric"));
+        Press(Item(menu, "Electric"));
         Press(menu.mainPanel.transform.Find("QuitButton"));
 
         Assert.True(Engine.quit);
         Assert.Null(Object.FindObjectOfType<MainCanvas>());
+        NewRun();
+        Menu();
+        Assert.Equal(50, GameMaster.coin);
+        Assert.True(GameMaster.Electric);
     }
 
     [Fact]
