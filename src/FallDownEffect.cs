@@ -42,6 +42,8 @@ public class FallDownEffect : MonoBehaviour
                 npc.body.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
                 npc.body.useGravity = false;
                 npc.falling = false;
+                // The effect leaves the ball, so a pooled effect never dies with it.
+                transform.parent = null;
                 gameObject.SetActive(false);
             }
             if (npc.transform.position.y <= 10 && !npc.bonus && !npc._aid)

@@ -39,7 +39,8 @@ public class GetOutInTime : MonoBehaviour
 
     private void OnDisable()
     {
-        if (pooled)
+        // A copy made by Instantiate has no queue, as a Queue is not serialized.
+        if (pooled && pool != null)
             pool.Enqueue(this.gameObject);
     }
 }

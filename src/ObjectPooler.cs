@@ -122,8 +122,7 @@ public class ObjectPooler : MonoBehaviour
         if (strct.q.Count > 0)
         {
             matched = strct.q.Dequeue();
-            // A pooled object destroyed since queuing is skipped and the destroyed reference
-            // returned as is.
+            // Fall effects leave their ball when done, so a queued object is not destroyed with it.
             if (matched)
             {
                 matched.transform.position = pos;

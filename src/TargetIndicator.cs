@@ -8,7 +8,8 @@ public class TargetIndicator : MonoBehaviour
     public bool bonus;
     public RectTransform iconPrefab;
     public float edgeMargin = 50f;
-    [HideInInspector] public RectTransform m_icon;
+    // Not serialized, so a cloned enemy makes an icon of its own.
+    [System.NonSerialized] public RectTransform m_icon;
     [HideInInspector] public bool showThisTarget;
     public static bool dontShowTargets;
 
@@ -19,6 +20,7 @@ public class TargetIndicator : MonoBehaviour
             m_icon = Instantiate(iconPrefab, LevelManager.canvas.transform);
         }
         LevelManager.lvl.enemyTargetIcons.Add(this);
+        UpdateTargetIconPosition();
     }
 
     private void OnDisable()

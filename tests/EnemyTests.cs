@@ -263,6 +263,7 @@ public class EnemyTests : Game
         Assert.Equal(3, LevelManager.hydraCount);
         Assert.False(last.gameObject.activeSelf);
         Assert.Equal(3, Object.FindObjectsOfType<HydraBall>().Length);
+        Assert.Distinct(Object.FindObjectsOfType<HydraBall>().Select(h => h.GetComponent<TargetIndicator>().m_icon));
     }
 
     [Fact]
@@ -276,8 +277,17 @@ public class EnemyTests : Game
         lvl.maxBonus = 0;
         Seconds(4.9f);
         Assert.Equal(2, Object.FindObjectsOfType<CloneBubble>().Length);
+
+        // A killed bubble comes back from the pool falling in and clones on the way down.
+        var bubble = lvl.allBubbles[1];
+        bubble.DestroyNpc(false, false);
+        lvl.bubbleSpawnTime = 0;
+        Frames(1);
+        lvl.bubbleSpawnTime = 1000;
+        Assert.True(bubble.falling);
         Seconds(5.2f);
         Assert.Equal(4, Object.FindObjectsOfType<CloneBubble>().Length);
+        Assert.All(Object.FindObjectsOfType<CloneBubble>(), b => Assert.Equal(0.5f, b.transform.position.y, 2));
         Assert.Equal(4, LevelManager.bubbleCount);
         Seconds(20);
         Assert.Equal(4, LevelManager.bubbleCount);
@@ -304,6 +314,21 @@ public class EnemyTests : Game
         Assert.Equal(0.5f, hunter.transform.position.y);
         Assert.False(hunter.body.useGravity || fall.gameObject.activeSelf);
         Assert.NotEqual(Vector3.zero, hunter.forceAxis);
+
+        // A bonus drops in with the same pooled effect and is picked up; the next ball still falls.
+        lvl.maxBonus = 1;
+        lvl.bonusSpawnTime = 0;
+        Frames(1);
+        lvl.maxBonus = 0;
+        var bonus = Object.FindObjectOfType<BonusBehaviour>();
+        Assert.True(Until(() => !bonus.falling, 3));
+        bonus.DestroyNpc(false, false);
+        Frames(1);
+        lvl.timedMinions.Add(new LevelManager.Minion { redHunter = true, amount = 1 });
+        Frames(1);
+        lvl.timedMinions.Clear();
+        var next = Object.FindObjectsOfType<HunterAI>().Single(h => h != hunter);
+        Assert.True(next.falling && next.transform.position.y > 17);
     }
 
     [Fact]
