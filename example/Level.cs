@@ -33,7 +33,8 @@ public static partial class Scenes
         var lvl = Obj("LevelManager").AddComponent<LevelManager>();
         lvl.level = "LEVEL " + index;
         lvl.sceneIndex = index;
-        lvl.levelEndGiftCoin = 10 * index;
+        // Level 1's gift pays for SpeedUp, which level 2's lesson needs.
+        lvl.levelEndGiftCoin = index == 1 ? 100 : 10 * index;
         lvl.coinToPerk = 10;
         lvl.perkAmount = 3;
         lvl.aidFactor1 = 60;
@@ -87,7 +88,7 @@ public static partial class Scenes
             lvl.maxSpikeHunters = 2;
             lvl.maxBombers = 1;
             lvl.maxHydra = 1;
-            lvl.timedMinions = new List<LevelManager.Minion> { Wave(0, 2, m => { m.redHunter = true; m.timer = 20; }) };
+            lvl.timedMinions = new List<LevelManager.Minion> { Wave(0, 2, m => { m.redHunter = true; m.timer = 20; m.scale = 1; }) };
         }
         else
         {
@@ -193,6 +194,8 @@ public static partial class Scenes
 
         var hydra = lvl.hydraPrefab.GetComponent<NpcAI>();
         hydra.hydra = hydra.attack = true;
+        // A gap of 0.2 under the scale, which every head keeps as it splits 0.4 smaller.
+        hydra.minScale = 1.3f;
         var split = hydra.gameObject.AddComponent<HydraBall>();
         split.npc = hydra;
         split.audioSrc = Sound(hydra.gameObject);

@@ -77,6 +77,7 @@ public static partial class Scenes
             Btn("Next", mc.tutorialPanels[i].transform, mc.NextLesson);
         }
         Hint("ExpressionArmoury", mc.tutorialPanels[1].transform, mc);
+        mc.tutorialPanels[1].AddComponent<ArmouryTutorialMessage>().sliding = mc.coreBuyEquipment.scrollRect;
         Hint("ExpressionSupplyCrate", mc.tutorialPanels[2].transform, mc);
         mc.supportTutorialPanel = UI("SupportTutorialPanel", t, false);
         mc.dontHaveWeaponWarning = UI("DontHaveWeaponWarning", t, false);

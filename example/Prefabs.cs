@@ -272,6 +272,8 @@ public static partial class Scenes
         var bomb = Npc<BomberBomb>("Bomb", 17, 0.5f, new Color(0.2f, 0.2f, 0.2f));
         bomb.bomb = bomb.attack = true;
         bomb.power = 8;
+        // The player's 10 + 2, as BomberBomb.Start sets it, so a reused bomb gets it back.
+        bomb.maxSpeed = 12;
         bomb.mass = 0.01f;
         bomb.minScale = 0.1f;
         bomb.rndrr = bomb.npcMesh.GetComponent<Renderer>();

@@ -9,7 +9,8 @@ namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        [SerializeField] internal float speed = 5, lifetime = 5, length = 5, rate = 10;
+        // A particle collides as a sphere of half its start size, 1 as in the engine.
+        [SerializeField] internal float speed = 5, lifetime = 5, length = 5, rate = 10, size = 1;
         [SerializeField] internal bool looping = true;
         public bool playOnAwake = true;
         readonly List<(Vector3 position, Vector3 velocity, float age)> particles = new List<(Vector3, Vector3, float)>();
@@ -69,7 +70,7 @@ namespace UnityEngine
             {
                 var (position, velocity, age) = particles[i];
                 var next = position + velocity * step;
-                var hit = targets.FirstOrDefault(c => c.Contains(next) || (c.Raycast(position, velocity.normalized, out var d) && d <= (next - position).magnitude));
+                var hit = targets.FirstOrDefault(c => c.Distance(next) < size / 2 || (c.Raycast(position, velocity.normalized, out var d) && d <= (next - position).magnitude));
                 if (age + step >= lifetime || hit != null)
                 {
                     particles.RemoveAt(i);

@@ -60,7 +60,8 @@ namespace UnityEngine
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         internal abstract Vector3 Center { get; }
-        internal abstract bool Contains(Vector3 p);
+        // Distance from a point to the surface; 0 or less inside.
+        internal abstract float Distance(Vector3 p);
 
         // Distance along a unit direction to the surface; origins inside do not hit.
         internal abstract bool Raycast(Vector3 origin, Vector3 dir, out float distance);
@@ -82,7 +83,7 @@ namespace UnityEngine
             }
         }
 
-        internal override bool Contains(Vector3 p) => (p - Center).magnitude < WorldRadius;
+        internal override float Distance(Vector3 p) => (p - Center).magnitude - WorldRadius;
 
         internal override bool Raycast(Vector3 origin, Vector3 dir, out float distance)
         {
@@ -109,10 +110,10 @@ namespace UnityEngine
             }
         }
 
-        internal override bool Contains(Vector3 p)
+        internal override float Distance(Vector3 p)
         {
             var b = bounds;
-            return p.x > b.min.x && p.x < b.max.x && p.y > b.min.y && p.y < b.max.y && p.z > b.min.z && p.z < b.max.z;
+            return (new Vector3(Mathf.Clamp(p.x, b.min.x, b.max.x), Mathf.Clamp(p.y, b.min.y, b.max.y), Mathf.Clamp(p.z, b.min.z, b.max.z)) - p).magnitude;
         }
 
         internal override bool Raycast(Vector3 origin, Vector3 dir, out float distance)
@@ -136,7 +137,7 @@ namespace UnityEngine
                 far = Math.Min(far, Math.Max(t1, t2));
             }
             distance = near;
-            return !Contains(origin) && near <= far;
+            return Distance(origin) > 0 && near <= far;
         }
     }
 

@@ -109,10 +109,13 @@ public class EnemyTests : Game
         Assert.True(Until(() => LevelManager.player.transform.localScale.x < 1, 5));
         Assert.Equal(Vector3.zero, shooter.body.velocity);
         Assert.Equal(1 - shooter.damage, LevelManager.player.transform.localScale.x, 4);
+        // The next shot, fired at the smaller player's height, hits too.
+        Assert.True(Until(() => LevelManager.player.transform.localScale.x < 1 - shooter.damage, 2.5f));
+        float hurt = LevelManager.player.transform.localScale.x;
 
         LevelManager.plyrCntrl.dodgeChance = 1;
         Assert.True(Until(() => Object.FindObjectsOfType<HitCanvas>().Any(h => h.text.text == "DODGE!"), 8));
-        Assert.Equal(1 - shooter.damage, LevelManager.player.transform.localScale.x, 4);
+        Assert.Equal(hurt, LevelManager.player.transform.localScale.x);
     }
 
     [Fact]
@@ -197,6 +200,12 @@ public class EnemyTests : Game
 
         Assert.True(Until(() => !bomb.gameObject.activeSelf, 2));
         Assert.Contains(bomb.gameObject, ObjectPooler.bombQueue.q);
+
+        // Dropped again from the pool, the same bomb chases again (once no longer held still).
+        bomb.attack = true;
+        Assert.True(Until(() => ActiveBomb() == bomb, 6));
+        Frames(5);
+        Assert.True(Vector3.Dot(bomb.body.velocity, LevelManager.player.transform.position - bomb.transform.position) > 0);
     }
 
     [Fact]
@@ -242,7 +251,15 @@ public class EnemyTests : Game
         float speed = hydra.maxSpeed, resistance = hydra.resistance;
         Assert.Equal(1, LevelManager.hydraCount);
 
-        hydra.DestroyNpc(false, true);
+        // Rams shrink a head until it passes its minScale and splits, or at 0.3 dies; none shrinks to zero.
+        void Ram(NpcAI head)
+        {
+            while (!head.Dislarge(0.05f, false, true))
+            {
+                Assert.True(head.transform.localScale.x > 0);
+            }
+        }
+        Ram(hydra);
         var pair = Object.FindObjectsOfType<HydraBall>();
         Assert.Equal(2, pair.Length);
         Assert.Equal(2, LevelManager.hydraCount);
@@ -251,15 +268,15 @@ public class EnemyTests : Game
         Assert.All(pair, h => Assert.Equal(resistance - 0.2f, h.npc.resistance, 4));
         Assert.Equal(2 * hydra.score + 25, LevelManager.score);
 
-        // Each kill of the newest clone splits it again, until one of scale 0.3 dies.
+        // Each ram down of the newest clone splits it again, until one of scale 0.3 dies.
         foreach (var (scale, count) in new[] { (0.7f, 3), (0.3f, 4) })
         {
-            Object.FindObjectsOfType<HydraBall>().Last().npc.DestroyNpc(false, true);
+            Ram(Object.FindObjectsOfType<HydraBall>().Last().npc);
             Assert.Equal(count, LevelManager.hydraCount);
             Assert.Equal(scale, Object.FindObjectsOfType<HydraBall>().Last().transform.localScale.x, 4);
         }
         var last = Object.FindObjectsOfType<HydraBall>().Last();
-        last.npc.DestroyNpc(false, true);
+        Ram(last.npc);
         Assert.Equal(3, LevelManager.hydraCount);
         Assert.False(last.gameObject.activeSelf);
         Assert.Equal(3, Object.FindObjectsOfType<HydraBall>().Length);

@@ -400,6 +400,9 @@ public class LevelTests : Game
         Assert.Equal(6 + (0.2f - 6) * 0.03f, lvl.redHntrSpawnTime, 4);
         Seconds(10);
         Assert.Equal(1.0199f, lvl.npcLevel, 4);
+        // The wave that came after a step is a little bigger, not shrunk.
+        Assert.Contains(Alive<HunterAI>(), h => h.transform.localScale.x > 1);
+        Assert.All(Alive<HunterAI>(), h => Assert.True(h.transform.localScale.x >= 1));
     }
 
     static GameObject EndPanel => LevelManager.canvas.gameEndPanel;

@@ -152,8 +152,10 @@ public class MenuTests : Game
         Frames(1);
         Assert.True(menu.tutorialPanel.activeSelf && menu.tutorialPanels[0].activeSelf);
 
+        // The store does not scroll while the armoury lesson (1) shows.
         for (int i = 0; i < menu.tutorialPanels.Length; i++)
         {
+            Assert.Equal(i != 1, menu.coreBuyEquipment.scrollRect.enabled);
             Press(menu.tutorialPanels[i].transform.Find("Next"));
             Assert.False(menu.tutorialPanels[i].activeSelf);
         }

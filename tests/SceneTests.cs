@@ -70,6 +70,14 @@ public class SceneTests : Game
         Frames(3);
         var menu = Object.FindObjectOfType<MainCanvas>();
         Assert.True(menu.tutorialPanel.activeSelf && menu.tutorialPanels[0].activeSelf);
+
+        // The first win pays for SpeedUp, which level 2's lesson needs.
+        Press(menu.buttonImg1);
+        Frames(1);
+        var speedUp = menu.skillMenu.transform.Find("SpeedUp").GetComponent<BuyEquipment>();
+        Press(speedUp);
+        Press(speedUp);
+        Assert.True(speedUp.bought && GameMaster.SpeedUp);
     }
 
     static RectTransform Icon(NpcAI target) => target.GetComponent<TargetIndicator>().m_icon;
