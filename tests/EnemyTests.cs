@@ -251,7 +251,8 @@ public class EnemyTests : Game
         float speed = hydra.maxSpeed, resistance = hydra.resistance;
         Assert.Equal(1, LevelManager.hydraCount);
 
-        // Rams shrink a head until it passes its minScale and splits, or at 0.3 dies; none shrinks to zero.
+        // Rams shrink a head until it passes its minScale and splits, or at 0.3 dies; none shrinks
+        // to zero.
         void Ram(NpcAI head)
         {
             while (!head.Dislarge(0.05f, false, true))
