@@ -110,11 +110,13 @@ namespace UnityEngine
             }
         }
 
-        internal override float Distance(Vector3 p)
+        internal Vector3 ClosestPoint(Vector3 p)
         {
             var b = bounds;
-            return (new Vector3(Mathf.Clamp(p.x, b.min.x, b.max.x), Mathf.Clamp(p.y, b.min.y, b.max.y), Mathf.Clamp(p.z, b.min.z, b.max.z)) - p).magnitude;
+            return new Vector3(Mathf.Clamp(p.x, b.min.x, b.max.x), Mathf.Clamp(p.y, b.min.y, b.max.y), Mathf.Clamp(p.z, b.min.z, b.max.z));
         }
+
+        internal override float Distance(Vector3 p) => (ClosestPoint(p) - p).magnitude;
 
         internal override bool Raycast(Vector3 origin, Vector3 dir, out float distance)
         {
@@ -296,7 +298,7 @@ namespace UnityEngine
             if (a is SphereCollider s)
             {
                 var c = s.Center;
-                var closest = new Vector3(Mathf.Clamp(c.x, box.min.x, box.max.x), Mathf.Clamp(c.y, box.min.y, box.max.y), Mathf.Clamp(c.z, box.min.z, box.max.z));
+                var closest = ((BoxCollider)b).ClosestPoint(c);
                 if (closest != c)
                 {
                     depth = s.WorldRadius - (closest - c).magnitude;
