@@ -49,9 +49,12 @@ public class HydraBall : MonoBehaviour
         }
         else
         {
-            // The last split goes through the HunterAI destroy path and lowers the hydra count.
+            // The last split goes through the HunterAI destroy path and lowers the hydra count; the
+            // ball gets its first values back, so the level can send it again whole.
             GetComponent<HunterAI>().DestroyNpc(true, isScore);
             LevelManager.hydraCount--;
+            npc.ResetFields();
+            npc.minScale = npc.firstMinScale;
         }
     }
 }

@@ -74,6 +74,7 @@ public class NpcAI : MonoBehaviour
     public float firstCoinGain;
     public float firstMass;
     public float firstShootSpeed;
+    public float firstMinScale;
     public int firstScore;
 
     private void Awake()
@@ -126,6 +127,7 @@ public class NpcAI : MonoBehaviour
         firstCoinGain = coinGain;
         firstScore = score;
         firstMass = mass;
+        firstMinScale = minScale;
 
         if (shooter)
         {

@@ -282,6 +282,18 @@ public class EnemyTests : Game
         Assert.False(last.gameObject.activeSelf);
         Assert.Equal(3, Object.FindObjectsOfType<HydraBall>().Length);
         Assert.Distinct(Object.FindObjectsOfType<HydraBall>().Select(h => h.GetComponent<TargetIndicator>().m_icon));
+
+        // Once every head is gone, the level sends the first ball again whole, and it splits as
+        // before.
+        while (LevelManager.hydraCount > 0)
+        {
+            Ram(Object.FindObjectsOfType<HydraBall>().First().npc);
+        }
+        Assert.Same(hydra, Spawn(lvl.hydraPrefab, new Vector3(5, 0, 5)));
+        Assert.Equal((1.5f, 1.3f, speed, resistance), (hydra.transform.localScale.x, hydra.minScale, hydra.maxSpeed, hydra.resistance));
+        Ram(hydra);
+        Assert.Equal(2, LevelManager.hydraCount);
+        Assert.All(Object.FindObjectsOfType<HydraBall>(), h => Assert.Equal(1.1f, h.transform.localScale.x, 4));
     }
 
     [Fact]
