@@ -77,7 +77,7 @@ public class ArenaCityCars : MonoBehaviour
 
     void Drive()
     {
-        car.transform.Translate(car.transform.forward*speed);
+        car.transform.Translate(car.transform.forward*speed, Space.World);
         distance += speed;
     }
 

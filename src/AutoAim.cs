@@ -21,7 +21,8 @@ public class AutoAim : MonoBehaviour
     {
         if (LevelManager.plyrCntrl.fixedBubble)
         {
-            // fixTimer only accumulates while a target is held; at 2 seconds the lock is dropped.
+            // fixTimer only accumulates while a target is held and restarts with each new lock; at 2
+            // seconds the lock is dropped.
             if (fixTimer >= 2f)
             {
                 LevelManager.plyrCntrl.fixedBubble = null;
@@ -42,6 +43,8 @@ public class AutoAim : MonoBehaviour
             {
                 if (Vector3.Angle(LevelManager.plyrCntrl._forceAxis, other.transform.position - transform.position) <= autoAimAngle)
                 {
+                    if (LevelManager.plyrCntrl.fixedBubble != other.gameObject)
+                        fixTimer = 0;
                     LevelManager.plyrCntrl.fixedBubble = other.gameObject;
                 }
                 else

@@ -98,9 +98,9 @@ public class CanvasScript : MonoBehaviour
         StepBar(healthBars, ref barCountHealth, (int) (LevelManager.playerHP / singleBarHealth), healthColors);
         if (PlayerControl.isShieldOn)
         {
-            // Shield bars are sized so a full shield fills as many bars as the current health,
-            // which divides by zero while the health count is 0.
-            singleBarShield = PlayerControl.maxShieldHP / barCountHealth;
+            // Shield bars are sized so a full shield fills as many bars as the current health, and
+            // at least one.
+            singleBarShield = PlayerControl.maxShieldHP / Mathf.Max(barCountHealth, 1);
             StepBar(shieldBars, ref barCountShield, (int) (PlayerControl.shieldHP / singleBarShield), shieldColors);
         }
 
@@ -243,15 +243,14 @@ public class CanvasScript : MonoBehaviour
         if (LevelManager.lvl.minionLevel)
         {
             scoreImage.fillAmount = (float) LevelManager.killCount / (float) LevelManager.killCountToWin;
-            // Red drops by the fill each frame and is never reset, so the bar turns green and
-            // stays so.
-            scoreBarColor.r -= scoreImage.fillAmount;
+            // Red drops as the bar fills, so it turns from yellow to green.
+            scoreBarColor.r = 1f - scoreImage.fillAmount;
             scoreImage.color = scoreBarColor;
         }
         else if (LevelManager.lvl.timedLevel)
         {
             scoreImage.fillAmount = Time.timeSinceLevelLoad / LevelManager.lvl.levelTimer;
-            scoreBarColor.r -= scoreImage.fillAmount;
+            scoreBarColor.r = 1f - scoreImage.fillAmount;
             scoreImage.color = scoreBarColor;
 
             // Shows the remaining seconds; after time runs out the absolute value would count up,
@@ -315,6 +314,7 @@ public class CanvasScript : MonoBehaviour
         {
             while (barCount > calculatedCount)
             {
+                barCount--;
                 int i = barCount % 60;
                 if (i < 59)
                 {
@@ -341,8 +341,6 @@ public class CanvasScript : MonoBehaviour
                     color.a = 0f;
                     bars[i].color = color;
                 }
-
-                barCount--;
             }
         }
 

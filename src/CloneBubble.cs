@@ -44,6 +44,7 @@ public class CloneBubble : MonoBehaviour
         // timer and clone count.
         Instantiate(this, transform.position + Vector3.forward, Quaternion.identity);
         LevelManager.bubbleCount += 1;
+        cloneCount++;
         cloneTime = Random.Range(5f, 10f);
     }
 

@@ -48,7 +48,7 @@ public class Cyclone : MonoBehaviour
             {
                 cyclone.SetActive(true);
                 // Moved per frame, not scaled by deltaTime.
-                transform.Translate(direction * speed);
+                transform.Translate(direction * speed, Space.World);
             }
             else
             {

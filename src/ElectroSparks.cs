@@ -13,7 +13,7 @@ public class ElectroSparks : MonoBehaviour
     public static float electricalDamage;
     void Start()
     {
-        // Upgraded damage goes only to the static; new charges are given the raw damage field.
+        // New charges are given the upgraded damage.
         electricalDamage = damage + GameMaster.ElectroDamageUpgrade;
         chargeTime -= GameMaster.ElectroChargeTimeUpgrade;
     }
@@ -30,7 +30,7 @@ public class ElectroSparks : MonoBehaviour
                 charge.particleLauncher = ch.GetComponent<ParticleSystem>();
                 charge.audioSrcs = ch.GetComponents<AudioSource>();
                 charge.chargeTime = chargeTime;
-                charge.damage = damage;
+                charge.damage = electricalDamage;
                 charge.triggered = true;
                 // A new charge starts triggered with a zeroed timer; an existing one is only
                 // re-triggered and keeps its timer.

@@ -95,11 +95,11 @@ public class HunterAI : NpcAI
 
 
     /// <summary>
-    /// Frees the current slot and falls back to the last one; only the slot being left is cleared.
+    /// Frees the current slot if this hunter holds it and falls back to the last one.
     /// </summary>
     public void ExitPosition()
     {
-        hunters[position] = null;
+        if (hunters[position] == this) { hunters[position] = null; }
         position = hunterTeam.playerCatchPoints.Count - 1;
     }
 

@@ -65,8 +65,8 @@ public class HunterTeamWork : MonoBehaviour
 
         playerCatchPoints[8] = factor4;
 
-        // Grows by at most one slot per frame. Extra slots copy an existing point by index modulo
-        // nine, e.g. slot 9 copies point 0.
+        // Grows by at most one slot per frame. Extra slots follow an existing point by index modulo
+        // nine, e.g. slot 9 follows point 0.
         if (hunterCount > playerCatchPoints.Count)
         {
             int index = playerCatchPoints.Count % firstArrayLength;
@@ -94,6 +94,11 @@ public class HunterTeamWork : MonoBehaviour
             Vector3 temp = playerCatchPoints[5];
             playerCatchPoints[5] = playerCatchPoints[6];
             playerCatchPoints[6] = temp;
+        }
+
+        for (int i = firstArrayLength; i < playerCatchPoints.Count; i++)
+        {
+            playerCatchPoints[i] = playerCatchPoints[i % firstArrayLength];
         }
     }
 }

@@ -12,7 +12,7 @@ public class JumpCube : MonoBehaviour
         {
             // Snaps the launch direction to the pad's dominant local axis; an exact diagonal falls
             // back to forward.
-            Vector3 dir = other.transform.position - transform.position;
+            Vector3 dir = transform.InverseTransformPoint(other.transform.position);
             if (Mathf.Abs(dir.z) > Mathf.Abs(dir.x)) {
                 if (dir.z < 0) { dir = -transform.forward; }
                 else { dir = transform.forward; }

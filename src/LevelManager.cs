@@ -233,7 +233,7 @@ public class LevelManager : MonoBehaviour
 
         _levelHardenTime = 0;
 
-        for (int i = 1; i < minions.Count; i++)
+        for (int i = 0; i < minions.Count; i++)
         {
             killCountToWin += minions[i].amount;
         }

@@ -41,9 +41,7 @@ public class MagicOrbs : MonoBehaviour
         for (int i = 0; i < orbCount; i++)
         {
             orbs[i] = Instantiate(orbPrefab, transform);
-            // 360 / orbCount is integer division, so spacing is uneven when 360 is not a multiple
-            // of the count, e.g. 7 orbs step 51 degrees.
-            orbs[i].transform.localPosition = Quaternion.AngleAxis((360 / orbCount) * i, transform.up) * (transform.forward * orbDistance);
+            orbs[i].transform.localPosition = Quaternion.AngleAxis((360f / orbCount) * i, transform.up) * (transform.forward * orbDistance);
         }
         LevelManager.plyrCntrl.blastAmount = chargeAtAmount;
     }

@@ -82,6 +82,8 @@ public class ObjectPooler : MonoBehaviour
 
     private void OnEnable()
     {
+        // A copy that destroys itself in Awake leaves the kept queues alone.
+        if (instance != this) return;
         // Rebuilt on each enable, so queue contents from before are dropped.
         damageInEffectQueue = new EffectQueue(damageInEffect);
         damageOutEffectQueue = new EffectQueue(damageOutEffect);
@@ -145,6 +147,9 @@ public class ObjectPooler : MonoBehaviour
     public static GameObject AskQueue(EffectQueue strct, Vector3 pos)
     {
         GameObject matched;
+        // Objects destroyed while queued, e.g. by a scene load, are dropped.
+        while (strct.q.Count > 0 && !strct.q.Peek())
+            strct.q.Dequeue();
         if (strct.q.Count > 0)
         {
             matched = strct.q.Dequeue();

@@ -39,8 +39,8 @@ public class SoundManager : MonoBehaviour
 
     private void OnEnable()
     {
-        masterAudioMixer.SetFloat("soundVol", soundValue);
-        masterAudioMixer.SetFloat("musicVol", musicValue);
+        masterAudioMixer.SetFloat("soundVol", isSoundOn ? soundValue : -80);
+        masterAudioMixer.SetFloat("musicVol", isMusicOn ? musicValue : -80);
     }
 
     public void Mute()

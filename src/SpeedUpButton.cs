@@ -73,7 +73,7 @@ public class SpeedUpButton : MonoBehaviour, IPointerUpHandler, IPointerDownHandl
 
             PlayerControl.overSpeed = true;
         }
-        else if (speedUp)
+        else if (speedUp && !b)
         {
             speedUp = false;
             playerControl.overspeedTrail.emitting = false;

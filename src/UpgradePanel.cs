@@ -153,7 +153,7 @@ public class UpgradePanel : MonoBehaviour
             upCount--;
             if (upCount == upgradeBars.Length - 1)
             {
-                upgradeButton.SetActive(true);
+                buyButton.SetActive(true);
             }
 
             var prop = typeof(GameMaster).GetProperty(gameObject.name + "Upgrade", typeof(float));

@@ -63,7 +63,7 @@ public class WatchAdForDoubleCoin : MonoBehaviour
             // deactivated.
             LevelManager.lvl.StartCoroutine(DoubleMarkSlide()); 
             rewarded = false;
-            // These are the only removals in this class; AdClosed leaves the handlers attached.
+            // Removing one that AdClosed already removed does nothing.
             GameMaster.instance.rewardBasedVideo.OnAdRewarded -= OnAdRewarded;
             GameMaster.instance.rewardBasedVideo.OnAdOpening -= OnAdOpened;
             GameMaster.instance.rewardBasedVideo.OnAdClosed -= AdClosed;
@@ -111,6 +111,10 @@ public class WatchAdForDoubleCoin : MonoBehaviour
     private void AdClosed(object sender, EventArgs args)
     {
         Debug.Log("AFTER AD");
+        GameMaster.instance.rewardBasedVideo.OnAdRewarded -= OnAdRewarded;
+        GameMaster.instance.rewardBasedVideo.OnAdOpening -= OnAdOpened;
+        GameMaster.instance.rewardBasedVideo.OnAdClosed -= AdClosed;
+        GameMaster.instance.rewardBasedVideo.OnAdCompleted -= OnAdCompleted;
     }    
 
     private void OnDisable()

@@ -1,5 +1,6 @@
 // Stand-in for the Google Mobile Ads SDK: no network and no screen. A loaded ad, when shown, raises
-// the SDK's events in order as if it was watched to the end, and is then no longer loaded.
+// the SDK's events in order as if it was watched to the end (with no reward if a test sets
+// closedEarly), and is then no longer loaded.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -22,6 +23,7 @@ namespace GoogleMobileAds.Api
     {
         internal static RewardBasedVideoAd instance;
         bool loaded;
+        public bool closedEarly;
 
         public static RewardBasedVideoAd Instance => instance ??= new RewardBasedVideoAd();
 
@@ -37,8 +39,11 @@ namespace GoogleMobileAds.Api
             {
                 loaded = false;
                 OnAdOpening?.Invoke(this, EventArgs.Empty);
-                OnAdCompleted?.Invoke(this, EventArgs.Empty);
-                OnAdRewarded?.Invoke(this, new Reward());
+                if (!closedEarly)
+                {
+                    OnAdCompleted?.Invoke(this, EventArgs.Empty);
+                    OnAdRewarded?.Invoke(this, new Reward());
+                }
                 OnAdClosed?.Invoke(this, EventArgs.Empty);
             }
         }

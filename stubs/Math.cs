@@ -238,6 +238,7 @@ namespace UnityEngine
         public static float Abs(float v) => MathF.Abs(v);
         public static float Sqrt(float v) => MathF.Sqrt(v);
         public static float Sign(float v) => v >= 0 ? 1 : -1;
+        public static int Max(int a, int b) => a > b ? a : b;
     }
 
     public static class Random

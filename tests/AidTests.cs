@@ -249,6 +249,13 @@ public class AidTests : Game
         var watch = LevelManager.canvas.gameEndPanel.GetComponentInChildren<WatchAdForDoubleCoin>();
         Frames(1);
         Assert.True(watch.watchButton.interactable);
+        // An ad closed before its end pays nothing, and the next one pays once.
+        GameMaster.instance.rewardBasedVideo.closedEarly = true;
+        Press(watch);
+        Assert.Equal(0, GameMaster.coin);
+        GameMaster.instance.rewardBasedVideo.closedEarly = false;
+        GameMaster.gameEndDoubleCoinTime = System.DateTime.UtcNow.AddSeconds(-601);
+        Frames(1);
         Press(watch);
         Assert.Equal("+7", watch.plusCoinText.text);
         Assert.Equal(7, GameMaster.coin);
@@ -372,13 +379,14 @@ public class AidTests : Game
         Frames(2);
         Assert.Same(bubble.gameObject, LevelManager.plyrCntrl.fixedBubble);
         Assert.Equal(Vector3.forward, LevelManager.plyrCntrl.forceAxis.normalized);
-        Seconds(2.1f);
-        Assert.Null(LevelManager.plyrCntrl.fixedBubble);
+        Assert.True(Until(() => LevelManager.plyrCntrl.fixedBubble == null, 2.1f));
 
-        var aim = LevelManager.player.GetComponentInChildren<AutoAim>();
-        aim.fixTimer = 0;
         bubble.transform.position = new Vector3(3, 0.5f, 3);
         Frames(2);
         Assert.Null(LevelManager.plyrCntrl.fixedBubble);
+        // A later lock is held again.
+        bubble.transform.position = new Vector3(0, 0.5f, 5);
+        Frames(2);
+        Assert.Same(bubble.gameObject, LevelManager.plyrCntrl.fixedBubble);
     }
 }

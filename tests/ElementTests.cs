@@ -23,7 +23,10 @@ public class ElementTests : Game
     [Fact]
     public void AnEnemyInTheSparkAuraIsChargedUntilItIsHitAndDrainsOutside()
     {
-        var lvl = With("Electric");
+        Menu();
+        GameMaster.tutorialsChecked[2] = GameMaster.Electric = true;
+        GameMaster.ElectroDamageUpgrade = 0.05f;
+        var lvl = Quiet(3);
         var hunter = Spawn(lvl.redHntrPrefab, new Vector3(3, 0, 0));
         Frames(1);
         var charge = hunter.GetComponent<ElectroCharge>();
@@ -32,7 +35,7 @@ public class ElementTests : Game
         Assert.Equal(40, charge.temp);
         Assert.Equal(2, LevelManager.plyrCntrl.blastCharge, 0);
         Seconds(3);
-        Assert.Equal(1 - 0.1f * 0.9f, hunter.transform.localScale.x, 4);
+        Assert.Equal(1 - 0.15f * 0.9f, hunter.transform.localScale.x, 4);
 
         hunter.transform.position = new Vector3(12, 0.5f, 0);
         Seconds(1);
@@ -225,6 +228,7 @@ public class ElementTests : Game
         Quiet(3);
         var player = LevelManager.plyrCntrl;
         int Visible() => LevelManager.canvas.shieldBars.Count(b => b.color.a > 0);
+        int Health() => LevelManager.canvas.healthBars.Count(b => b.color.a > 0);
         Frames(1);
         Assert.Equal(0.4f, PlayerControl.shieldHP, 4);
         Assert.Equal(16, Visible());
@@ -232,11 +236,19 @@ public class ElementTests : Game
         player.DislargePlayer(0.3f, Vector3.right);
         Assert.Equal(1, LevelManager.player.transform.localScale.x);
         Frames(1);
-        Assert.Equal(4, Visible());
+        Assert.Equal(3, Visible());
         player.DislargePlayer(0.2f, Vector3.right);
         Assert.Equal(0, PlayerControl.shieldHP);
         Assert.Equal(0.901f, LevelManager.player.transform.localScale.x, 3);
+        Frames(2);
+        Assert.Equal(14, Health());
         Seconds(2);
         Assert.Equal(0.1f, PlayerControl.shieldHP, 2);
+
+        // Under one health bar, the shield still shows.
+        LevelManager.player.transform.localScale = Vector3.one * 0.23f;
+        Frames(2);
+        Assert.Equal(0, Health());
+        Assert.True(Visible() > 0);
     }
 }

@@ -96,6 +96,11 @@ public class EnemyTests : Game
         Frames(3);
         Assert.Equal(11, team.playerCatchPoints.Count);
         Assert.Equal(11, team.hunters.Count);
+        // The added slots follow the player too.
+        LevelManager.plyrCntrl.body.velocity = new Vector3(0, 0, 5);
+        Frames(1);
+        Assert.Equal(team.playerCatchPoints[0], team.playerCatchPoints[9]);
+        Assert.Equal(team.playerCatchPoints[1], team.playerCatchPoints[10]);
     }
 
     [Fact]
@@ -321,6 +326,23 @@ public class EnemyTests : Game
         Assert.Equal(4, LevelManager.bubbleCount);
         Seconds(20);
         Assert.Equal(4, LevelManager.bubbleCount);
+
+        // Under a high cap, a bubble clones three times at most.
+        lvl.maxBubbles = 100;
+        var old = Object.FindObjectsOfType<CloneBubble>();
+        Assert.True(Until(() => Object.FindObjectsOfType<CloneBubble>().Length > old.Length, 11));
+        var bubbler = Object.FindObjectsOfType<CloneBubble>().Except(old).First();
+        int clones = 0;
+        for (int i = 0; i < 2250; i++)
+        {
+            Frames(1);
+            foreach (var other in Object.FindObjectsOfType<CloneBubble>().Where(b => b != bubbler))
+            {
+                other.gameObject.SetActive(false);
+                clones += old.Contains(other) ? 0 : 1;
+            }
+        }
+        Assert.Equal(3, clones);
     }
 
     [Fact]

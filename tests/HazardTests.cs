@@ -8,6 +8,8 @@ public class HazardTests : Game
     {
         var lvl = Quiet(4);
         var cyclone = Object.FindObjectOfType<Cyclone>();
+        // A turned whirl still heads for the centre.
+        cyclone.transform.rotation = Quaternion.Euler(0, 180, 0);
         var hunter = Spawn(lvl.redHntrPrefab, new Vector3(12, 0, -12));
         Assert.True(Until(() => cyclone.cyclone.activeSelf, 9));
         var start = cyclone.transform.position.magnitude;
@@ -41,12 +43,17 @@ public class HazardTests : Game
     public void TheJumpCubeThrowsThePlayerAlongItsAxis()
     {
         Quiet(6);
-        LevelManager.player.transform.position = new Vector3(5.5f, 0.5f, 8);
-        LevelManager.plyrCntrl.body.velocity = new Vector3(5, 0, 0);
-        Frames(30);
-        Assert.True(LevelManager.plyrCntrl.body.velocity.x < -5);
-        Assert.True(LevelManager.player.transform.position.x < 5.5f);
-        Assert.Equal(8, LevelManager.player.transform.position.z, 3);
+        // A turned cube throws along its own axes the same way.
+        foreach (var turn in new[] { 0, 90 })
+        {
+            Object.FindObjectOfType<JumpCube>().transform.rotation = Quaternion.Euler(0, turn, 0);
+            LevelManager.player.transform.position = new Vector3(5.5f, 0.5f, 8);
+            LevelManager.plyrCntrl.body.velocity = new Vector3(5, 0, 0);
+            Frames(30);
+            Assert.True(LevelManager.plyrCntrl.body.velocity.x < -5);
+            Assert.True(LevelManager.player.transform.position.x < 5.5f);
+            Assert.Equal(8, LevelManager.player.transform.position.z, 3);
+        }
     }
 
     [Fact]
@@ -89,12 +96,18 @@ public class HazardTests : Game
     {
         var lvl = Quiet(11);
         var cars = Object.FindObjectOfType<ArenaCityCars>();
+        // Cars turned to face the other way drive along their own forward.
+        foreach (var turned in cars.cars)
+        {
+            turned.transform.position += new Vector3(0, 0, 80);
+            turned.transform.rotation = Quaternion.Euler(0, 180, 0);
+        }
         var hunter = Spawn(lvl.redHntrPrefab, new Vector3(0, 0, 10));
         Assert.True(Until(() => cars.drive, 6));
         var car = System.Array.Find(cars.cars, c => c.activeSelf);
         Assert.Single(cars.cars, c => c.activeSelf);
-        hunter.transform.position = new Vector3(car.transform.position.x, 0.5f, 0);
-        LevelManager.player.transform.position = new Vector3(car.transform.position.x, 0.5f, 10);
+        hunter.transform.position = new Vector3(car.transform.position.x, 0.5f, 10);
+        LevelManager.player.transform.position = new Vector3(car.transform.position.x, 0.5f, 0);
         Assert.True(Until(() => !hunter.gameObject.activeSelf, 4));
         Assert.True(Until(() => LevelManager.gameOver, 1));
         Assert.False(LevelManager.player.activeSelf);
