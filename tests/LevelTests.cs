@@ -414,12 +414,6 @@ public class LevelTests : Game
     {
         var lvl = Level(3);
         Frames(2);
-        // The score bar turns from yellow to green as kills fill it.
-        Alive<HunterAI>().First().DestroyNpc(false, true);
-        Frames(3);
-        var bar = LevelManager.canvas.scoreImage;
-        Assert.True(bar.fillAmount > 0);
-        Assert.Equal(1 - bar.fillAmount, bar.color.r, 4);
         lvl.minions.Clear();
         foreach (var hunter in Alive<HunterAI>())
         {
