@@ -219,7 +219,7 @@ public class LevelManager : MonoBehaviour
         ObjectPooler.ClearQueues();
         for (int i = 0; i < initialWisp; i++)
         {
-            var wisp = ObjectPooler.AskLimitedQueue(ObjectPooler.wispQueue, RandomPosition(ObjectPooler.wispQueue.o.transform.localScale.x / 2));
+            var wisp = ObjectPooler.AskLimitedQueue(ObjectPooler.wispQueue, RandomPosition(ObjectPooler.wispQueue.prefab.transform.localScale.x / 2));
             // A very long lifetime keeps the opening wisps around for the whole level.
             wisp.GetComponent<GetOutInTime>().countTime = 100000f;
         }

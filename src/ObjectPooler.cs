@@ -16,25 +16,25 @@ public class ObjectPooler : MonoBehaviour
         /// Inactive objects waiting for reuse; for a limited queue it holds every live instance
         /// instead.
         /// </summary>
-        public Queue<GameObject> q;
-        public GameObject o;
+        public Queue<GameObject> queue;
+        public GameObject prefab;
         /// <summary>
         /// Cap on instances for AskLimitedQueue; 0 for unlimited queues.
         /// </summary>
-        public int l;
+        public int limit;
 
         public EffectQueue(GameObject obj)
         {
-            q = new Queue<GameObject>();
-            o = obj;
-            l = 0;
+            queue = new Queue<GameObject>();
+            prefab = obj;
+            limit = 0;
         }
 
         public EffectQueue(GameObject obj, int limit)
         {
-            q = new Queue<GameObject>();
-            o = obj;
-            l = limit;
+            queue = new Queue<GameObject>();
+            prefab = obj;
+            this.limit = limit;
         }
     }
     public static EffectQueue damageInEffectQueue;
@@ -118,12 +118,12 @@ public class ObjectPooler : MonoBehaviour
     /// EffectQueue is a struct passed by value, but the Queue inside is a shared reference, so
     /// Dequeue still changes the static pool.
     /// </summary>
-    public static GameObject AskQueue(EffectQueue strct, Vector3 pos, Quaternion rot, Transform parent)
+    public static GameObject AskQueue(EffectQueue effectQueue, Vector3 pos, Quaternion rot, Transform parent)
     {
         GameObject matched;
-        if (strct.q.Count > 0)
+        if (effectQueue.queue.Count > 0)
         {
-            matched = strct.q.Dequeue();
+            matched = effectQueue.queue.Dequeue();
             // Fall effects leave their ball when done, so a queued object is not destroyed with it.
             if (matched)
             {
@@ -135,62 +135,62 @@ public class ObjectPooler : MonoBehaviour
         }
         else
         {
-            matched = Instantiate(strct.o, pos, rot,parent);
+            matched = Instantiate(effectQueue.prefab, pos, rot,parent);
             // New objects must carry GetOutInTime, which is given the pool to return to; without
             // it this throws.
-            matched.GetComponent<GetOutInTime>().pool = strct.q;
+            matched.GetComponent<GetOutInTime>().pool = effectQueue.queue;
             matched.transform.position = pos;
         }
 
         return matched;
     }
-    public static GameObject AskQueue(EffectQueue strct, Vector3 pos)
+    public static GameObject AskQueue(EffectQueue effectQueue, Vector3 pos)
     {
         GameObject matched;
         // Objects destroyed while queued, e.g. by a scene load, are dropped.
-        while (strct.q.Count > 0 && !strct.q.Peek())
-            strct.q.Dequeue();
-        if (strct.q.Count > 0)
+        while (effectQueue.queue.Count > 0 && !effectQueue.queue.Peek())
+            effectQueue.queue.Dequeue();
+        if (effectQueue.queue.Count > 0)
         {
-            matched = strct.q.Dequeue();
+            matched = effectQueue.queue.Dequeue();
             matched.transform.position = pos;
             matched.SetActive(true);
         }
         else
         {
-            matched = Instantiate(strct.o, pos, Quaternion.identity);
-            matched.GetComponent<GetOutInTime>().pool = strct.q;
+            matched = Instantiate(effectQueue.prefab, pos, Quaternion.identity);
+            matched.GetComponent<GetOutInTime>().pool = effectQueue.queue;
             matched.transform.position = pos;
         }
 
         return matched;
     }
     /// <summary>
-    /// Creates up to l instances, then recycles the oldest, taking it over even if it is still
+    /// Creates up to limit instances, then recycles the oldest, taking it over even if it is still
     /// active.
     /// </summary>
-    public static GameObject AskLimitedQueue(EffectQueue strct, Vector3 pos)
+    public static GameObject AskLimitedQueue(EffectQueue effectQueue, Vector3 pos)
     {
         GameObject matched;
-        if (strct.q.Count < strct.l)
+        if (effectQueue.queue.Count < effectQueue.limit)
         {
-            matched = Instantiate(strct.o, pos, Quaternion.identity);
+            matched = Instantiate(effectQueue.prefab, pos, Quaternion.identity);
             matched.transform.position = pos;
 
-            strct.q.Enqueue(matched);
+            effectQueue.queue.Enqueue(matched);
         }
-        else if (!strct.q.Peek().activeInHierarchy)
+        else if (!effectQueue.queue.Peek().activeInHierarchy)
         {
-            matched = strct.q.Dequeue();
+            matched = effectQueue.queue.Dequeue();
             matched.transform.position = pos;
             matched.SetActive(true);
-            strct.q.Enqueue(matched);
+            effectQueue.queue.Enqueue(matched);
         }
         else
         {
-            matched = strct.q.Dequeue();
+            matched = effectQueue.queue.Dequeue();
             matched.transform.position = pos;
-            strct.q.Enqueue(matched);
+            effectQueue.queue.Enqueue(matched);
         }
 
         return matched;
@@ -201,24 +201,24 @@ public class ObjectPooler : MonoBehaviour
     /// </summary>
     public static void ClearQueues()
     {
-        damageInEffectQueue.q.Clear();
-        damageOutEffectQueue.q.Clear();
+        damageInEffectQueue.queue.Clear();
+        damageOutEffectQueue.queue.Clear();
 
-        bubbleExplosionQueue.q.Clear();
+        bubbleExplosionQueue.queue.Clear();
 
-        frozenDestroyEffectQueue.q.Clear();
+        frozenDestroyEffectQueue.queue.Clear();
 
-        hunterDestroyEffQueue.q.Clear();
+        hunterDestroyEffQueue.queue.Clear();
 
-        fallDownEffQueue.q.Clear();
+        fallDownEffQueue.queue.Clear();
 
-        wispQueue.q.Clear();
+        wispQueue.queue.Clear();
 
-        glowQueue.q.Clear();
+        glowQueue.queue.Clear();
 
-        hitCanvasQueue.q.Clear();
+        hitCanvasQueue.queue.Clear();
 
-        bombQueue.q.Clear();
+        bombQueue.queue.Clear();
     }
 
     private void OnDestroy()

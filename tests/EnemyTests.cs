@@ -204,7 +204,7 @@ public class EnemyTests : Game
         Assert.False(bomb.rndrr.enabled || bomb.mainCol.enabled);
 
         Assert.True(Until(() => !bomb.gameObject.activeSelf, 2));
-        Assert.Contains(bomb.gameObject, ObjectPooler.bombQueue.q);
+        Assert.Contains(bomb.gameObject, ObjectPooler.bombQueue.queue);
 
         // Dropped again from the pool, the same bomb chases again (once no longer held still).
         bomb.attack = true;
