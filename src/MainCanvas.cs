@@ -52,8 +52,8 @@ public class MainCanvas : MonoBehaviour
     private Color btnClr1;
     private Color btnClr2;
     private Color btnClr3;
-    private int j;
-    int i;
+    private int menuIndex;
+    int lessonIndex;
 
     private void Awake()
     {
@@ -155,8 +155,8 @@ public class MainCanvas : MonoBehaviour
             coin.text = GameMaster.coin.ToString();
             if (skillMenu.activeInHierarchy)
             {
-                // j tracks the open tab so ContinueStoryStartButton continues from it.
-                j = 0;
+                // menuIndex tracks the open tab so ContinueStoryStartButton continues from it.
+                menuIndex = 0;
                 buttonImg1.color = newBtnClr1;
             }
             else
@@ -165,7 +165,7 @@ public class MainCanvas : MonoBehaviour
             }
             if (perkMenu.activeInHierarchy)
             {
-                j = 1;
+                menuIndex = 1;
                 buttonImg2.color = newBtnClr2;
             }
             else
@@ -174,7 +174,7 @@ public class MainCanvas : MonoBehaviour
             }
             if (arenaMenu.activeInHierarchy)
             {
-                j = 2;
+                menuIndex = 2;
                 buttonImg3.color = newBtnClr3;
             }
             else
@@ -198,20 +198,20 @@ public class MainCanvas : MonoBehaviour
         creditsPanel.SetActive(false);
         // Each press opens the current menu, or if open, advances to the next; on the last menu it
         // loads the level.
-        if (j < menus.Length - 1)
+        if (menuIndex < menus.Length - 1)
         {
-            if (!menus[j].activeInHierarchy)
+            if (!menus[menuIndex].activeInHierarchy)
             {
-                menus[j].SetActive(true);
+                menus[menuIndex].SetActive(true);
             }
             else
             {
-                menus[j].SetActive(false);
-                menus[j + 1].SetActive(true);
-                j++;
+                menus[menuIndex].SetActive(false);
+                menus[menuIndex + 1].SetActive(true);
+                menuIndex++;
             }
         }
-        else if (j == menus.Length - 1)
+        else if (menuIndex == menus.Length - 1)
         {
             GameMaster.Save();
             SoundManager.Save();
@@ -219,7 +219,7 @@ public class MainCanvas : MonoBehaviour
         }
         // Checked after incrementing, so the scroll to the selected level runs when the
         // second-to-last menu is reached.
-        if (j == menus.Length - 2)
+        if (menuIndex == menus.Length - 2)
         {
             SlideScreenOntoSelectedScene();
         }
@@ -430,12 +430,13 @@ public class MainCanvas : MonoBehaviour
     public void NextLesson()
     {
         SoundManager.instance.ButtonClickSound();
-        // i is not reset, so reopening the tutorial after finishing would index past the array.
-        tutorialPanels[i].SetActive(false);
-        i++;
-        if (i < tutorialPanels.Length)
+        // lessonIndex is not reset, so reopening the tutorial after finishing would index past the
+        // array.
+        tutorialPanels[lessonIndex].SetActive(false);
+        lessonIndex++;
+        if (lessonIndex < tutorialPanels.Length)
         {
-            tutorialPanels[i].SetActive(true);
+            tutorialPanels[lessonIndex].SetActive(true);
         }
         else
         {

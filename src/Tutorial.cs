@@ -11,7 +11,7 @@ public class Tutorial : MonoBehaviour
     public Transform[] tutorialPanels;
     public int tutorialIndex;
     public GameObject expressions;
-    private int i;
+    private int lessonIndex;
 
     void Start()
     {
@@ -53,16 +53,16 @@ public class Tutorial : MonoBehaviour
         expressions.transform.SetSiblingIndex(11);
         expressions.transform.localScale = Vector3.one;
         expressions.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;        
-        // Always opens the first panel, matching i starting at 0.
+        // Always opens the first panel, matching lessonIndex starting at 0.
         tutorialPanels[0].gameObject.SetActive(true);
     }
     public void NextLesson()
     {
         SoundManager.instance.ButtonClickSound();
         LevelManager.canvas.missionPanel.SetActive(false);
-        tutorialPanels[i].gameObject.SetActive(false);        
-        i = i + 1;
-        if(i < tutorialPanels.Length) { tutorialPanels[i].gameObject.SetActive(true); }
+        tutorialPanels[lessonIndex].gameObject.SetActive(false);        
+        lessonIndex = lessonIndex + 1;
+        if(lessonIndex < tutorialPanels.Length) { tutorialPanels[lessonIndex].gameObject.SetActive(true); }
         else
         { 
             // Play resumes only if the pause menu isn't open, so finishing a lesson never unpauses
@@ -77,7 +77,7 @@ public class Tutorial : MonoBehaviour
         SoundManager.instance.ButtonClickSound();
         window.SetActive(false);
         // Moves past the closed panel so the following one appears after 5 seconds.
-        i = i + 1;
+        lessonIndex = lessonIndex + 1;
         if (!LevelManager.canvas.pausePanel.activeInHierarchy) { LevelManager.ResumeGame(); }
         LevelManager.isPausedOnMessage = false;
         StartCoroutine(CountForNextLesson());
@@ -86,10 +86,10 @@ public class Tutorial : MonoBehaviour
     {
         // A panel stays up 7 seconds before the next is queued 5 seconds later.
         yield return new WaitForSeconds(7);
-        if (i < tutorialPanels.Length - 1)
+        if (lessonIndex < tutorialPanels.Length - 1)
         {
-            tutorialPanels[i].gameObject.SetActive(false);
-            i = i + 1;
+            tutorialPanels[lessonIndex].gameObject.SetActive(false);
+            lessonIndex = lessonIndex + 1;
             
             StartCoroutine(CountForNextLesson());
         }
@@ -97,10 +97,10 @@ public class Tutorial : MonoBehaviour
     IEnumerator CountForNextLesson()
     {
         yield return new WaitForSeconds(5);
-        if (i < tutorialPanels.Length) { tutorialPanels[i].gameObject.SetActive(true); }
+        if (lessonIndex < tutorialPanels.Length) { tutorialPanels[lessonIndex].gameObject.SetActive(true); }
         else { GameMaster.tutorialsChecked[tutorialIndex] = true; }
         // Reaching the last panel switches the level to minion mode and marks this tutorial done.
-        if (i == tutorialPanels.Length-1)
+        if (lessonIndex == tutorialPanels.Length-1)
         {
             LevelManager.lvl.maxRedHunters = 0;
             LevelManager.lvl.minionLevel = true;
