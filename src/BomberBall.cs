@@ -9,7 +9,7 @@ public class BomberBall : NpcAI
 {
     public float wanderingTime, bombRate;
     public GameObject p_bomb;
-    private float timer2;
+    private float bombTimer;
     private bool stop;
 
     protected override void OnEnable()
@@ -68,7 +68,7 @@ public class BomberBall : NpcAI
                 forceAxis = Vector3.zero;
                 body.velocity = Vector3.zero;
 
-                if (Time.time - timer2 > bombRate && attack)
+                if (Time.time - bombTimer > bombRate && attack)
                 {
                     RaycastHit hit;
                     // Bombs only with a clear line within 50 units, meaning the first hit must be
@@ -78,7 +78,7 @@ public class BomberBall : NpcAI
                         // The bomb takes this ball's damage at the moment it is dropped.
                         ObjectPooler.AskQueue(ObjectPooler.bombQueue, transform.position).GetComponent<BomberBomb>().dmg = damage;
                         // The cooldown restarts only when a bomb is actually dropped.
-                        timer2 = Time.time;
+                        bombTimer = Time.time;
                     }
                 }
             }

@@ -6,7 +6,7 @@ public class Burning : MonoBehaviour
     public float damage;
     public float effectTime;
     private NpcAI npc;
-    private float timer, timer2;
+    private float timer, tickTimer;
     private bool burned;
 
     private void Awake()
@@ -21,8 +21,8 @@ public class Burning : MonoBehaviour
         damage += GameMaster.FireDamageUpgrade;
         effectTime += GameMaster.BurnTimeUpgrade;
         timer = Time.time;
-        // timer2 starts one second behind, so the first damage tick happens immediately.
-        timer2 = Time.time - 1f;
+        // tickTimer starts one second behind, so the first damage tick happens immediately.
+        tickTimer = Time.time - 1f;
         Effect();
     }
 
@@ -46,10 +46,10 @@ public class Burning : MonoBehaviour
             if (Time.time - timer < effectTime)
             {
                 // Damage ticks once per second, so an effectTime of 3 gives about 3 ticks.
-                if (Time.time - timer2 > 1f)
+                if (Time.time - tickTimer > 1f)
                 {
                     npc.Dislarge(damage,true,true);
-                    timer2 = Time.time;
+                    tickTimer = Time.time;
                 }
             }
             else

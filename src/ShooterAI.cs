@@ -12,7 +12,7 @@ public class ShooterAI : NpcAI
 
     public ShooterBallLauncher launcher;
 
-    private float timer2;
+    private float shootTimer;
 
     private bool stop;
 
@@ -67,10 +67,10 @@ public class ShooterAI : NpcAI
                 body.velocity = Vector3.zero;
 
                 // Shoots only while halted and attacking, no faster than shootRate.
-                if (Time.time - timer2 > shootRate && attack)
+                if (Time.time - shootTimer > shootRate && attack)
                 {
                     launcher.Shoot();
-                    timer2 = Time.time;
+                    shootTimer = Time.time;
                 }
             }
         }
