@@ -117,7 +117,7 @@ public class BomberBomb : NpcAI
     private IEnumerator GetRed()
     {
         // Each flash lasts 0.1 s, then restores the colour captured at its start.
-        Color temp = rndrr.material.color;
+        Color color = rndrr.material.color;
         rndrr.material.color = Color.red;
         glow.Play();
         for (float i = 0f; i < 0.1f; i += Time.deltaTime)
@@ -126,7 +126,7 @@ public class BomberBomb : NpcAI
         }
         glow.Stop();
         glow.Clear();
-        rndrr.material.color = temp;
+        rndrr.material.color = color;
     }
 
     private void Explode()

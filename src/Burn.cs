@@ -29,19 +29,19 @@ public class Burn : MonoBehaviour
 
     public static void BurnFire(GameObject other)
     {
-        Burning temp = other.GetComponentInChildren<Burning>(true);
+        Burning burning = other.GetComponentInChildren<Burning>(true);
         // When the hit object has a parent, the parent's hierarchy is searched instead, replacing
         // the first lookup.
         if (other.transform.parent)
         {
-            temp = other.transform.parent.gameObject.GetComponentInChildren<Burning>(true);
+            burning = other.transform.parent.gameObject.GetComponentInChildren<Burning>(true);
         }
         // An existing Burning, even an inactive one, is reused to refresh its timer rather than
         // adding a second effect.
-        if (temp != null)
+        if (burning != null)
         {
-            temp.gameObject.SetActive(true);
-            temp.Effect();
+            burning.gameObject.SetActive(true);
+            burning.Effect();
         }
         else
         {

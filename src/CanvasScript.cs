@@ -472,12 +472,12 @@ public class CanvasScript : MonoBehaviour
             // levels other than 1 to 3 are dropped.
             if (!aidList[i].toggle.isOn && aidList[i].gameObject.activeSelf)
             {
-                int temp = aidList[i].aid.GetComponent<UNAid>().aidLevel;
-                if (temp == 1)
+                int aidLevel = aidList[i].aid.GetComponent<UNAid>().aidLevel;
+                if (aidLevel == 1)
                     LevelManager.lvl.perks1.Add(aidList[i].aid);
-                else if (temp == 2)
+                else if (aidLevel == 2)
                     LevelManager.lvl.perks2.Add(aidList[i].aid);
-                else if (temp == 3)
+                else if (aidLevel == 3)
                     LevelManager.lvl.perks3.Add(aidList[i].aid);
             }
         }
@@ -485,12 +485,12 @@ public class CanvasScript : MonoBehaviour
         for (int i = 0; i < LevelManager.lvl.t_Perks.Count; i++)
         {
             GameObject tPerk = LevelManager.lvl.t_Perks[i];
-            int temp = tPerk.GetComponent<UNAid>().aidLevel;
-            if (temp == 1)
+            int aidLevel = tPerk.GetComponent<UNAid>().aidLevel;
+            if (aidLevel == 1)
                 LevelManager.lvl.perks1.Add(tPerk);
-            else if (temp == 2)
+            else if (aidLevel == 2)
                 LevelManager.lvl.perks2.Add(tPerk);
-            else if (temp == 3)
+            else if (aidLevel == 3)
                 LevelManager.lvl.perks3.Add(tPerk);
         }
 
@@ -549,12 +549,12 @@ public class CanvasScript : MonoBehaviour
         // The score is added once at the start, even if the pulse is later stopped.
         LevelManager.score += scoreAddition;
         
-        var temp = scoreText.fontSize;
+        var targetSize = scoreText.fontSize;
 
-        temp += 20f;
-        temp = Mathf.Clamp(temp, 30f, 90f);
+        targetSize += 20f;
+        targetSize = Mathf.Clamp(targetSize, 30f, 90f);
         
-        while (scoreText.fontSize < temp)
+        while (scoreText.fontSize < targetSize)
         {
             scoreText.fontSize = Mathf.Lerp(scoreText.fontSize, scoreText.fontSize + 20f, scoreExpandFactor);
             

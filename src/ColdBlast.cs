@@ -92,17 +92,17 @@ public class ColdBlast : MonoBehaviour
     {
         if (other.gameObject.layer == 11 || other.gameObject.layer == 12 || other.gameObject.layer == 14)
         {
-            ColdSlowed bubble = other.GetComponent<ColdSlowed>();
+            ColdSlowed coldSlowed = other.GetComponent<ColdSlowed>();
             // The first hit adds the slow component and its frozen visual; later hits reuse it and
             // stack the slow.
-            if (bubble == null)
+            if (coldSlowed == null)
             {
-                bubble = other.gameObject.AddComponent<ColdSlowed>();
-                bubble.frozen = Instantiate(frozen, other.transform);
-                bubble.Effect(slowEffect,coldBlastDamage, effectTime);
+                coldSlowed = other.gameObject.AddComponent<ColdSlowed>();
+                coldSlowed.frozen = Instantiate(frozen, other.transform);
+                coldSlowed.Effect(slowEffect,coldBlastDamage, effectTime);
                 return;
             }
-            bubble.Effect(slowEffect, coldBlastDamage, effectTime);
+            coldSlowed.Effect(slowEffect, coldBlastDamage, effectTime);
 
         }
     }

@@ -59,15 +59,15 @@ public class ColdNova : MonoBehaviour
         if (other.gameObject.layer == 11 || other.gameObject.layer == 12 || other.gameObject.layer == 14)
         {
             LevelManager.plyrCntrl.blastCharge += 1;
-            ColdSlowed bubble = other.GetComponent<ColdSlowed>();
-            if (bubble == null)
+            ColdSlowed coldSlowed = other.GetComponent<ColdSlowed>();
+            if (coldSlowed == null)
             {
-                bubble = other.gameObject.AddComponent<ColdSlowed>();
-                bubble.frozen = Instantiate(frozen, other.transform);
-                bubble.Effect(slowEffect, coldNovaDamage, effectTime);
+                coldSlowed = other.gameObject.AddComponent<ColdSlowed>();
+                coldSlowed.frozen = Instantiate(frozen, other.transform);
+                coldSlowed.Effect(slowEffect, coldNovaDamage, effectTime);
                 return;
             }
-            bubble.Effect(slowEffect, coldNovaDamage, effectTime);
+            coldSlowed.Effect(slowEffect, coldNovaDamage, effectTime);
         }
     }
 

@@ -26,9 +26,9 @@ public class ElectroSparks : MonoBehaviour
             if (charge == null)
             {
                 charge = other.gameObject.AddComponent<ElectroCharge>();
-                GameObject ch = Instantiate(electroCharge, other.transform);
-                charge.particleLauncher = ch.GetComponent<ParticleSystem>();
-                charge.audioSrcs = ch.GetComponents<AudioSource>();
+                GameObject chargeEffect = Instantiate(electroCharge, other.transform);
+                charge.particleLauncher = chargeEffect.GetComponent<ParticleSystem>();
+                charge.audioSrcs = chargeEffect.GetComponents<AudioSource>();
                 charge.chargeTime = chargeTime;
                 charge.damage = electricalDamage;
                 charge.triggered = true;

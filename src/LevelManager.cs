@@ -514,10 +514,10 @@ public class LevelManager : MonoBehaviour
                     {
                         if (willHydraSpawn)
                         {
-                            NpcAI Hydra = CreateNpc(ref hydraCount, ref timerHydra, ref allHydra, hydraPrefab);
+                            NpcAI hydra = CreateNpc(ref hydraCount, ref timerHydra, ref allHydra, hydraPrefab);
                             if (npcLevel != 0)
                             {
-                                SetNpcLevel(Hydra, npcLevel);
+                                SetNpcLevel(hydra, npcLevel);
                             }
                         }
                     }
@@ -544,76 +544,76 @@ public class LevelManager : MonoBehaviour
 
     void CreateMinion(Minion _minion)
     {
-        NpcAI bubble;
+        NpcAI npc;
 
         if (_minion.bubble)
         {
-            bubble = CreateNpc(ref bubbleCount, ref timerBubble, ref allBubbles, bubblePrefab);
+            npc = CreateNpc(ref bubbleCount, ref timerBubble, ref allBubbles, bubblePrefab);
         }
         else if (_minion.redHunter)
         {
-            bubble = CreateNpc(ref redHunterCount, ref timerRedHunter, ref allRedHunters, redHntrPrefab);
+            npc = CreateNpc(ref redHunterCount, ref timerRedHunter, ref allRedHunters, redHntrPrefab);
         }
         else if (_minion.shooter)
         {
-            bubble = CreateNpc(ref shooterCount, ref timerShooter, ref allShooters, shtrPrefab);
+            npc = CreateNpc(ref shooterCount, ref timerShooter, ref allShooters, shtrPrefab);
         }
         else if (_minion.bomber)
         {
-            bubble = CreateNpc(ref bomberCount, ref timerBomber, ref allBombers, bomberPrefab);
+            npc = CreateNpc(ref bomberCount, ref timerBomber, ref allBombers, bomberPrefab);
         }
         else if (_minion.spikedHunter)
         {
-            bubble = CreateNpc(ref spikeHunterCount, ref timerSpkHunter, ref allSpikeHunters, spkHntrPrefab);
+            npc = CreateNpc(ref spikeHunterCount, ref timerSpkHunter, ref allSpikeHunters, spkHntrPrefab);
         }
         else
         {
-            bubble = CreateNpc(ref hydraCount, ref timerHydra, ref allHydra, hydraPrefab);
+            npc = CreateNpc(ref hydraCount, ref timerHydra, ref allHydra, hydraPrefab);
         }
 
         // A nonzero level replaces every per-field multiplier below. A field left at 0 means that
         // stat is unchanged.
         if (_minion.level != 0)
         {
-            SetNpcLevel(bubble, _minion.level);
+            SetNpcLevel(npc, _minion.level);
         }
         else
         {
             if (_minion.damage != 0)
             {
-                bubble.damage *= _minion.damage;
+                npc.damage *= _minion.damage;
             }
 
             if (_minion.power != 0)
             {
-                bubble.power *= _minion.power;
+                npc.power *= _minion.power;
             }
 
             if (_minion.maxSpeed != 0)
             {
-                bubble.maxSpeed *= _minion.maxSpeed;
+                npc.maxSpeed *= _minion.maxSpeed;
             }
 
             if (_minion.score != 0)
             {
-                bubble.score = (int)(bubble.score * _minion.score);
+                npc.score = (int)(npc.score * _minion.score);
             }
 
             if (_minion.resistance != 0)
             {
-                bubble.resistance *= _minion.resistance;
+                npc.resistance *= _minion.resistance;
             }
 
             if (_minion.coinGain != 0)
             {
-                bubble.coinGain *= _minion.coinGain;
+                npc.coinGain *= _minion.coinGain;
             }
 
             if (_minion.shooter)
             {
                 if (_minion.shootSpeed != 0)
                 {
-                    var mainModule = bubble.GetComponent<ShooterBallLauncher>().shotLauncher.main;
+                    var mainModule = npc.GetComponent<ShooterBallLauncher>().shotLauncher.main;
                     // The projectile start speed is capped at 20 after multiplying.
                     float val = Mathf.Clamp(mainModule.startSpeed.constant * _minion.shootSpeed, 0, 20);
                     mainModule.startSpeed = new ParticleSystem.MinMaxCurve(val);
@@ -623,16 +623,16 @@ public class LevelManager : MonoBehaviour
 
         if (_minion.scale != 0)
         {
-            bubble.transform.localScale *= _minion.scale;
-            bubble.mass *= _minion.scale;
+            npc.transform.localScale *= _minion.scale;
+            npc.mass *= _minion.scale;
         }
 
         // Scale is forced uniform from its x value and capped at 3. Resistance is capped at 0.9.
-        bubble.transform.localScale = Vector3.one * Mathf.Clamp(bubble.transform.localScale.x, 0, 3);
-        bubble.resistance = Mathf.Clamp(bubble.resistance, 0, 0.9f);
+        npc.transform.localScale = Vector3.one * Mathf.Clamp(npc.transform.localScale.x, 0, 3);
+        npc.resistance = Mathf.Clamp(npc.resistance, 0, 0.9f);
 
         // getPosition takes the minion's hunterTeam flag.
-        bubble.getPosition = _minion.hunterTeam;
+        npc.getPosition = _minion.hunterTeam;
     }
 
     /// <summary>
@@ -701,8 +701,8 @@ public class LevelManager : MonoBehaviour
         }
         else
         {
-            var boxes = creationAreaBoxes[Random.Range(0, creationAreaBoxes.Length)];
-            randomPosition = new Vector3(Random.Range(boxes.bounds.min.x, boxes.bounds.max.x), 0, Random.Range(boxes.bounds.min.z, boxes.bounds.max.z));
+            var box = creationAreaBoxes[Random.Range(0, creationAreaBoxes.Length)];
+            randomPosition = new Vector3(Random.Range(box.bounds.min.x, box.bounds.max.x), 0, Random.Range(box.bounds.min.z, box.bounds.max.z));
         }
 
         // Height is always replaced by posY, whichever branch picked the point.

@@ -158,9 +158,9 @@ public class NpcAI : MonoBehaviour
     /// Each flag is only written when its argument is true; a false argument leaves the current
     /// state untouched.
     /// </summary>
-    public void OnContact(bool cantT_, bool spikeDmgd_)
+    public void OnContact(bool setCantTouch, bool setSpikeDamaged)
     {
-        if (cantT_)
+        if (setCantTouch)
         {
             // More than 0.5 s since the last accepted contact clears the flag and restarts the
             // window; a repeat within it keeps the flag set.
@@ -171,10 +171,10 @@ public class NpcAI : MonoBehaviour
             }
             else
             {
-                cantTouch = cantT_;
+                cantTouch = setCantTouch;
             }
         }
-        if (spikeDmgd_)
+        if (setSpikeDamaged)
         {
             if (Time.time - timerSpikeDamaged > 0.5f)
             {
@@ -183,7 +183,7 @@ public class NpcAI : MonoBehaviour
             }
             else
             {
-                spikeDamaged = spikeDmgd_;
+                spikeDamaged = setSpikeDamaged;
             }
         }
     }

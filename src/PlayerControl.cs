@@ -278,9 +278,9 @@ public class PlayerControl : MonoBehaviour
 
                         // Knockback is 10000 times the damage, capped at 2500, so any hit of 0.25
                         // or more gives the full push.
-                        var ImpactPower = Mathf.Clamp(actualDamage * 10000, 0, 2500);
+                        var impactPower = Mathf.Clamp(actualDamage * 10000, 0, 2500);
 
-                        StartCoroutine(AddImpactForce(contactVector, ImpactPower, 0.5f));
+                        StartCoroutine(AddImpactForce(contactVector, impactPower, 0.5f));
 
                         DislargePlayer(actualDamage, contactVector);
                     }
@@ -334,8 +334,8 @@ public class PlayerControl : MonoBehaviour
                     // is active.
                     if (npc.isActiveAndEnabled && !isShockPunched)
                     {
-                        var ImpactPower = Mathf.Clamp(actualDamage * 10000, 0, 2500);
-                        npc.StartCoroutine(LevelManager.AddImpactForce(npc.body, contactVector, ImpactPower, 0.5f));
+                        var impactPower = Mathf.Clamp(actualDamage * 10000, 0, 2500);
+                        npc.StartCoroutine(LevelManager.AddImpactForce(npc.body, contactVector, impactPower, 0.5f));
                     }
 
                     // Dislarge returns true when the NPC died; the player then takes its mass and
