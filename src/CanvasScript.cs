@@ -242,7 +242,7 @@ public class CanvasScript : MonoBehaviour
     {
         if (LevelManager.lvl.minionLevel)
         {
-            scoreImage.fillAmount = (float) LevelManager.killCount / (float) LevelManager.killCountToWin;
+            scoreImage.fillAmount = (float) LevelManager.killCount / LevelManager.killCountToWin;
             // Red drops as the bar fills, so it turns from yellow to green.
             scoreBarColor.r = 1f - scoreImage.fillAmount;
             scoreImage.color = scoreBarColor;
@@ -396,7 +396,7 @@ public class CanvasScript : MonoBehaviour
         // Save the process results
         GameMaster.coin += (int) LevelManager.coin;
         // An interstitial is shown only if more than 150 seconds passed since the last one.
-        if ((float) (DateTime.UtcNow - GameMaster.afterLevelAdsTime).TotalSeconds > afterLevelAdTime)
+        if ((DateTime.UtcNow - GameMaster.afterLevelAdsTime).TotalSeconds > afterLevelAdTime)
         {
             LevelManager.PauseGame();
             GameMaster.instance.ShowInterstitial();

@@ -24,9 +24,7 @@ public class ColdBlast : MonoBehaviour
 
     void Start()
     {
-        Vector3 tempScale = transform.localScale;
-        tempScale *= maxRadius;
-        transform.localScale = tempScale;
+        transform.localScale *= maxRadius;
         // Static so other code can read the upgraded blast damage; every ColdBlast's Start
         // overwrites it.
         coldBlastDamage =  damage + GameMaster.ColdDamageUpgrade;

@@ -27,9 +27,7 @@ public class ColdNova : MonoBehaviour
     void Start()
     {
         timer = Time.time;
-        Vector3 tempScale = transform.localScale;
-        tempScale *= maxRadius;
-        transform.localScale = tempScale;
+        transform.localScale *= maxRadius;
         damage += GameMaster.ColdDamageUpgrade;
         coldNovaDamage = damage;
         effectTime += GameMaster.ColdSlowEffectUpgrade;

@@ -25,8 +25,7 @@ public class Cyclone : MonoBehaviour
         cyclone.SetActive(false);
         speed = Random.Range(minSpeed,maxSpeed);
         timerWait = Random.Range(minTime, maxTime);
-        Vector3 t = LevelManager.lvl.RandomPosition(0);
-        transform.position = t;
+        transform.position = LevelManager.lvl.RandomPosition(0);
         // Heading toward the origin; a spawn exactly at the origin gives a zero direction and the
         // whirlwind stays put.
         direction = -transform.position.normalized;
@@ -55,8 +54,7 @@ public class Cyclone : MonoBehaviour
                 cyclone.SetActive(false);
                 speed = Random.Range(minSpeed, maxSpeed);
                 timerWait = Random.Range(minTime, maxTime);
-                Vector3 t = LevelManager.lvl.RandomPosition(0);
-                transform.position = t;
+                transform.position = LevelManager.lvl.RandomPosition(0);
                 direction = -transform.position.normalized;
             }
         }

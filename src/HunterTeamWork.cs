@@ -49,7 +49,6 @@ public class HunterTeamWork : MonoBehaviour
         // onto the player.
         catchCircleRadius = playerBody.velocity.magnitude * 1.0f;
         blockRadius = playerBody.velocity.magnitude * 0.6f;
-        Vector3 factor4 = player.position + playerBody.velocity;
 
         // Indexes 0 to 8 are the fixed pattern. For velocity (10,0,0): point 0 is 3 units ahead,
         // points 7 and 8 are 40 and 10 units ahead.
@@ -63,7 +62,7 @@ public class HunterTeamWork : MonoBehaviour
         playerCatchPoints[4] = player.position + Quaternion.AngleAxis(-45, transform.up) * playerBody.velocity * 4.0f;
         playerCatchPoints[7] = player.position + playerBody.velocity * 4.0f;
 
-        playerCatchPoints[8] = factor4;
+        playerCatchPoints[8] = player.position + playerBody.velocity;
 
         // Grows by at most one slot per frame. Extra slots follow an existing point by index modulo
         // nine, e.g. slot 9 follows point 0.

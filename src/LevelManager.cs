@@ -207,7 +207,7 @@ public class LevelManager : MonoBehaviour
         bomberCount = allBombers.Count;
         hydraCount = allHydra.Count;
 
-        bubbleKillCount = spikeKillCount = spikeKillCount = redKillCount = shooterKillCount = bomberKillCount = hydraKillCount = 0;
+        bubbleKillCount = spikeKillCount = redKillCount = shooterKillCount = bomberKillCount = hydraKillCount = 0;
 
         bonusCatchCount = 0;
 
@@ -425,7 +425,7 @@ public class LevelManager : MonoBehaviour
                     if (Time.timeSinceLevelLoad - timerBonus >= bonusSpawnTime)
                     {
                         int randomValue = Random.Range(0, bonuss.Count);
-                        GameObject bonus = Instantiate(bonuss[randomValue],
+                        Instantiate(bonuss[randomValue],
                                                                 RandomPosition(18), Quaternion.identity);
                         bonusCount += 1;
                         timerBonus = Time.timeSinceLevelLoad;
@@ -858,7 +858,7 @@ public class LevelManager : MonoBehaviour
         }
         else
         {
-            UNAidBonusBehScript aidBonus = Instantiate(aidCrate, RandomPosition(18), Quaternion.identity).GetComponent<UNAidBonusBehScript>();
+            Instantiate(aidCrate, RandomPosition(18), Quaternion.identity);
 
             perkCount -= 1;
         }

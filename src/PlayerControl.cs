@@ -202,15 +202,13 @@ public class PlayerControl : MonoBehaviour
                     // Only the damage left over after the shield is absorbed comes off the scale.
                     resistedDamage -= shieldHP;
                     shieldHP = 0;
-                    Vector3 vec1 = Vector3.one * resistedDamage;
-                    transform.localScale -= vec1;
+                    transform.localScale -= Vector3.one * resistedDamage;
                     Remass(); //remass and lets call it quits
                     return;
                 }
             }
 
-            Vector3 vec2 = Vector3.one * resistedDamage;
-            transform.localScale -= vec2;
+            transform.localScale -= Vector3.one * resistedDamage;
             Remass();
         }
     }

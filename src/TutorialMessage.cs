@@ -80,7 +80,6 @@ public class TutorialMessage : MonoBehaviour
     }
     IEnumerator Blink()
     {
-        float time = Time.time;
         // Target is the starting scale times blinkScaleFactor; with 1 and 1.5 it grows to about
         // 1.425 (95%), then shrinks to 1.05 (105% of start).
         Vector3 blinkScale = blinkObject.transform.localScale * blinkScaleFactor;

@@ -123,8 +123,6 @@ public class WatchAdForAid : MonoBehaviour
 
     IEnumerator Blink()
     {
-        float start = Time.time;
-
         // The pulse alternates only if blinkScaleFactor × 0.9 exceeds 1.1. For example, 1.5 grows
         // to 1.35× and shrinks to 1.1×; with a lower factor the shrink phase never starts.
         Vector3 blinkScale = transform.localScale * blinkScaleFactor;

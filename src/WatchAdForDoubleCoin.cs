@@ -126,8 +126,6 @@ public class WatchAdForDoubleCoin : MonoBehaviour
 
     IEnumerator Blink()
     {
-        float start = Time.time;
-
         // As in WatchAdForAid, the pulse alternates only if blinkScaleFactor × 0.9 exceeds 1.1.
         Vector3 blinkScale = transform.localScale * blinkScaleFactor;
         bool increasing = true, decreasing = false;
@@ -169,7 +167,7 @@ public class WatchAdForDoubleCoin : MonoBehaviour
         transform.localScale = firstScale;
     }
 
-    System.Collections.IEnumerator DoubleMarkSlide()
+    IEnumerator DoubleMarkSlide()
     {
         // Each frame closes 10% of the gap, e.g. 200 → 180 → 162. The loop ends only when x is
         // exactly 0.
