@@ -21,8 +21,8 @@ public class AutoAim : MonoBehaviour
     {
         if (LevelManager.plyrCntrl.fixedBubble)
         {
-            // fixTimer only accumulates while a target is held and restarts with each new lock; at 2
-            // seconds the lock is dropped.
+            // fixTimer only accumulates while a target is held and restarts with each new lock; at
+            // 2 seconds the lock is dropped.
             if (fixTimer >= 2f)
             {
                 LevelManager.plyrCntrl.fixedBubble = null;

@@ -426,7 +426,7 @@ public class LevelManager : MonoBehaviour
                     {
                         int randomValue = Random.Range(0, bonuss.Count);
                         Instantiate(bonuss[randomValue],
-                                                                RandomPosition(18), Quaternion.identity);
+                                    RandomPosition(18), Quaternion.identity);
                         bonusCount += 1;
                         timerBonus = Time.timeSinceLevelLoad;
                     }

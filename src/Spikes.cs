@@ -30,8 +30,8 @@ public class Spikes : MonoBehaviour
         sawDamage+= GameMaster.SpikeDamageUpgrade;
         LevelManager.plyrCntrl.spikeDamage = spikeDamage;
         LevelManager.plyrCntrl.playerResistance += GameMaster.SpikeResistanceUpgrade;   
-        // The threshold must be lowered before line 32 copies it to the player, so the player sees
-        // the upgraded value.
+        // The threshold must be lowered before it is copied to the player below, so the player
+        // sees the upgraded value.
         chargeAtAmount -= GameMaster.SpikesBlastChargeAmountUpgrade;
         blastDuration += GameMaster.SpikesBlastDurationUpgrade;
         LevelManager.plyrCntrl.blastAmount = chargeAtAmount;
