@@ -907,8 +907,8 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     void SetupAids_Values(List<GameObject> perks, ref int i)
     {
-        int random1 = Random.Range(0, perks.Count);
-        GameObject perk = perks[random1];
+        int randomIndex = Random.Range(0, perks.Count);
+        GameObject perk = perks[randomIndex];
         var aid = perk.GetComponent<UNAid>();
         int ancestorIndex = aid.ancestorIndex;
 
@@ -920,7 +920,7 @@ public class LevelManager : MonoBehaviour
             if (aidPlayer.Length == 0)
             {
                 t_Perks.Add(perk);
-                perks.RemoveAt(random1);
+                perks.RemoveAt(randomIndex);
                 return;
             }
             else
@@ -932,7 +932,7 @@ public class LevelManager : MonoBehaviour
                     if (j == aidPlayer.Length - 1)
                     {
                         t_Perks.Add(perk);
-                        perks.RemoveAt(random1);
+                        perks.RemoveAt(randomIndex);
                         return;
                     }
                 }
@@ -945,7 +945,7 @@ public class LevelManager : MonoBehaviour
         canvas.aidList[i].aidNameText.text = perk.GetComponent<UNAid>().aidName;
         canvas.aidList[i].descriptionText = perk.GetComponent<UNAid>().description;
 
-        perks.RemoveAt(random1);
+        perks.RemoveAt(randomIndex);
         i += 1;
     }
 
